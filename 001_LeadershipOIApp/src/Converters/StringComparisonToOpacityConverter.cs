@@ -1,0 +1,22 @@
+using System;
+using System.Globalization;
+
+using Xamarin.Forms;
+
+namespace LeadershipOIApp.Converters
+{
+    public class StringComparisonToOpacityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var string1 = (string)value;
+            var string2 = (string)parameter;
+            return string1 != string2 ? 1 : 0.5D;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException("This converter only works on OneWay bindings.");
+        }
+    }
+}

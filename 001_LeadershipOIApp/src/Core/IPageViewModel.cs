@@ -1,0 +1,8 @@
+namespace LeadershipOIApp.Core
+{
+    public interface IPageViewModel
+    {
+        void OnNavigatedTo(object argument);
+        void OnNavigatedFrom();
+    }
+}

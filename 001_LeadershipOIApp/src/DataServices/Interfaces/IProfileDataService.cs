@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace LeadershipOIApp.DataServices.Interfaces
+{
+    public interface IProfileDataService
+    {
+        Task<ProfileModel> Load();
+
+        Task<bool> SaveAsync(ProfileModel profile);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace LeadershipOIApp
+{
+    public interface IBrowserCookiesService
+    {
+        Task ClearCookiesAsync();
+    }
+}

@@ -1,0 +1,13 @@
+namespace LeadershipOIApp
+{
+    public interface ICredentialsService
+    {
+        bool IsLoggedIn { get; }
+
+        string UserName { get; }
+
+        void SaveCredentials(string userName);
+
+        void DeleteCredentials();
+    }
+}

@@ -1,0 +1,10 @@
+namespace LeadershipOIApp
+{
+    public enum MethodsEnum
+    {
+        POST,
+        GET,
+        PUT,
+        DELETE
+    }
+}

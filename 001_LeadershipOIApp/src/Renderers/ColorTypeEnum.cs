@@ -1,0 +1,8 @@
+namespace LeadershipOIApp.Renderers
+{
+    public enum ColorTypeEnum
+    {
+        Orange,
+        Grey
+    }
+}

@@ -1,0 +1,7 @@
+namespace LeadershipOIApp.Renderers
+{
+    public class PELSARASwitch: Xamarin.Forms.Switch
+    {
+        
+    }
+}

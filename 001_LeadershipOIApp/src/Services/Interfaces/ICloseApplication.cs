@@ -1,0 +1,7 @@
+namespace LeadershipOIApp.Services.Interfaces
+{
+	public interface ICloseApplication
+	{ 
+		void Close();
+	}
+}

@@ -1,0 +1,7 @@
+namespace LeadershipOIApp.Services.Interfaces
+{
+    public interface IImageService
+    {
+        bool FixOrientation(string path);
+    }
+}

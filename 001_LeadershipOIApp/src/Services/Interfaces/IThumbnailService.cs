@@ -1,0 +1,8 @@
+namespace LeadershipOIApp.Services.Interfaces
+{
+	public interface IThumbnailService
+	{
+		byte[] GenerateThubmnail(byte[] image, int width, int height, int quality);
+		byte[] GeneratePictureWithOrientation(byte[] image);
+	}
+}

@@ -1,0 +1,7 @@
+namespace LeadershipOIApp
+{
+    public class VisitDeleteResponseModel : PelsaraModel
+    {
+        public bool Deleted { get; set; }
+    }
+}

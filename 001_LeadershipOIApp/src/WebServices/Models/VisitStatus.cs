@@ -1,0 +1,10 @@
+namespace LeadershipOIApp.WebServices.Models
+{
+    public enum VisitStatus
+    {
+        Draft,
+        Published,
+        Archived,
+        PendingPictureUpload
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace LeadershipOIApp.WebServices.Requests.Interfaces
+{
+    public interface ICountriesRequest
+    {
+        Task<CountriesModel> StartRequestAsync(string version);
+    }
+}

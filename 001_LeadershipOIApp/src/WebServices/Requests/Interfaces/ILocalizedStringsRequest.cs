@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace LeadershipOIApp.WebServices.Requests.Interfaces
+{
+    public interface ILocalizedStringsRequest
+    {
+        Task<LocalizedStringsModel> StartRequestAsync(string version);
+    }
+}

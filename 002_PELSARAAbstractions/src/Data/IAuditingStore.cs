@@ -1,0 +1,7 @@
+namespace PELSARA.Abstractions.Data
+{
+    public interface IAuditingStore
+    {
+        bool IsAuditingEnabled {get;set;}
+    }
+}

@@ -1,0 +1,8 @@
+namespace PELSARA.Abstractions.Data
+{
+    public interface IPelsaraEntity
+    {
+        long Id { get; set; }
+    }
+
+}

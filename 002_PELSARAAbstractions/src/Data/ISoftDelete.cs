@@ -1,0 +1,7 @@
+namespace PELSARA.Abstractions.Data
+{
+    public interface ISoftDelete
+    {
+        bool IsActive { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PELSARA.Abstractions.Security
+{
+    public interface IPelsaraUserRole
+    {
+        long UserId { get; set; }
+        long RoleId { get; set; }
+    }
+}
