@@ -22,7 +22,7 @@ namespace LeadershipOIApp
             {   "User.Read", "openid", "profile",
                 "api://YOUR_AZURE_AD_CLIENT_ID/access_apis"
             };
-            BaseUrl = "https://api-leadadviser-oi.example";
+            BaseUrl = Environment.GetEnvironmentVariable("PELSARA_API_URL") ?? "https://api-leadadviser-oi.example";
         }
 
         public string AzureAdClientId { get; protected set; }
