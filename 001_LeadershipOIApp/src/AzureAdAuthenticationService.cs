@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.Identity.Client;
 using LeadershipOIApp.Core;
 using LeadershipOIApp.Helpers;
-using LeadershipOIApp.WebServices.Services.Interfaces;
 
 namespace LeadershipOIApp
 {

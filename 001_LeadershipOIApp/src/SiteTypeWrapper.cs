@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using LeadershipOIApp.Repository;
 
 namespace LeadershipOIApp
 {

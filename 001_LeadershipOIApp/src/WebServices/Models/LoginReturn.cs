@@ -1,7 +1,6 @@
 using LeadershipOIApp.Core;
 using LeadershipOIApp.Helpers;
 using LeadershipOIApp.Localized;
-using LeadershipOIApp.Localized.Resources;
 using LeadershipOIApp.Models;
 using LeadershipOIApp.Services.Interfaces;
 

@@ -1,4 +1,3 @@
-using LeadershipOIApp.Exceptions;
 using LeadershipOIApp.Localized;
 using Newtonsoft.Json;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LeadershipOIApp.Models.NewVisits.Reference;
 
 namespace LeadershipOIApp.WebServices.Models
 {

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using Visit = LeadershipOIApp.Visits;
+using Visit = LeadershipOIApp.WebServices.Models;
 
 namespace LeadershipOIApp.WebServices.Models
 {

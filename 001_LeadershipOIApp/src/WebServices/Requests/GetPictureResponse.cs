@@ -1,9 +1,7 @@
 using LeadershipOIApp.Core;
-using LeadershipOIApp.Exceptions;
 using LeadershipOIApp.Localized;
 using LeadershipOIApp.Models;
 using LeadershipOIApp.Services.Interfaces;
-using LeadershipOIApp.Visits;
 using LeadershipOIApp.WebServices.Models;
 using System.Net.Http;
 using Xamarin.Essentials;
