@@ -1,6 +1,5 @@
 using LeadershipOIApp.Services.Interfaces;
 using LeadershipOIApp.Core;
-using LeadershipOIApp.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;

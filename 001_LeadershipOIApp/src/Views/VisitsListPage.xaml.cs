@@ -36,7 +36,7 @@ namespace LeadershipOIApp.Views
             base.OnAppearing();
             if (visitsRepository.AnomaliesDetected)
             {
-                var popupAnomalie = new PELSARAConfirmPopup(LocalizedExtension.ProvideValue("Warning"), LocalizedExtension.ProvideValue("DuplicateVisit"), LocalizedExtension.ProvideValue("OKButton"), string.Empty, cancelOnTap: false, overrideEverything: true);
+                var popupAnomalie = new PELSARAConfirmPopup(LocalizedExtension.ProvideValue("Warning"), LocalizedExtension.ProvideValue("DuplicateVisit"), LocalizedExtension.ProvideValue("OKButton"), string.Empty);
                 this.DisplayPopup(popupAnomalie);
             }
         }
