@@ -1,0 +1,18 @@
+using FormsHost;
+using Xunit;
+
+namespace LeadershipOIApp.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void SignInShowsTheProfilePageOfANewUser()
+        {
+            using (var session = new AppSession())
+            {
+                session.See("SaveProfileButton");
+                Assert.Contains(session.Account, session.Screen);
+            }
+        }
+    }
+}
