@@ -75,7 +75,7 @@ namespace PelsaraApi
 
             #region Reference lists (CheckVersion)
 
-            MapCheckVersion(app, store, "TypeSite", "SiteTypes", "SiteTypes", lang => store.Localize(store.Seed["SiteTypes"], lang));
+            MapCheckVersion(app, store, "TypeSite", "SiteTypes", "SiteTypes", lang => SiteTypes(store.Localize(store.Seed["SiteTypes"], lang)));
             MapCheckVersion(app, store, "LineOfBusiness", "LinesOfBusiness", "LinesOfBusiness", lang => Project(store, "LinesOfBusiness", lang, "Id", "Code", "Description"));
             MapCheckVersion(app, store, "Country", "Countries", "Countries", lang => Project(store, "Countries", lang, "Id", "ISO2", "Description"));
             MapCheckVersion(app, store, "Region", "Regions", "Regions", lang => Project(store, "Regions", lang, "Id", "RegionId", "Description"));
@@ -322,6 +322,23 @@ namespace PelsaraApi
                 }
                 return Json(Ok(body));
             });
+        }
+
+        /// <summary>Each site type with every area of interest of the seed, Activate true for its own ones (the app switches them by site type).</summary>
+        private static JToken SiteTypes(JToken siteTypes)
+        {
+            var all = siteTypes.SelectMany(s => s["AreasOfInterest"]).GroupBy(a => (int)a["Id"]).Select(g => g.First()).OrderBy(a => (int)a["OrderObject"]).ToList();
+            foreach (var siteType in siteTypes)
+            {
+                var own = siteType["AreasOfInterest"].Select(a => (int)a["Id"]).ToList();
+                siteType["AreasOfInterest"] = new JArray(all.Select(a =>
+                {
+                    var aoi = a.DeepClone();
+                    aoi["Activate"] = own.Contains((int)a["Id"]);
+                    return aoi;
+                }));
+            }
+            return siteTypes;
         }
 
         private static JArray Project(ApiStore store, string list, string lang, params string[] fields)
