@@ -296,7 +296,15 @@ namespace FormsHost
         {
             if (element.IsPlatformEnabled) return;
             element.FocusChangeRequested += OnFocusChangeRequested;
+            if (element is NavigationPage navigation) ((INavigationPageController)navigation).PopRequested += (sender, args) => args.Task = Transition();
             element.IsPlatformEnabled = true;
+        }
+
+        /// <summary>As a navigation renderer does, a popped page leaves the stack once its transition ends (here: the next turn of the main thread), not at once.</summary>
+        private static async System.Threading.Tasks.Task<bool> Transition()
+        {
+            await System.Threading.Tasks.Task.Yield();
+            return true;
         }
 
         /// <summary>Pages from the top of the modal stack (or MainPage) down to the one in front.</summary>
@@ -347,6 +355,7 @@ namespace FormsHost
 
             for (Element e = element; e != null && !(e is Page); e = e.Parent)
             {
+                e = Cover(e) ?? e;
                 if (e is VisualElement v && !v.IsEnabled && (e is Button || e is ImageButton || e is InputView || e is Switch)) throw Fail("\"" + x + "\" is disabled");
                 TapGestureRecognizer[] taps = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToArray() ?? new TapGestureRecognizer[0];
                 switch (e)
@@ -389,6 +398,14 @@ namespace FormsHost
             }
 
             throw Fail("nothing happens when \"" + x + "\" is tapped");
+        }
+
+        /// <summary>A visible, enabled later sibling with a tap gesture over the middle of a view that has none: on a phone the finger lands on it.</summary>
+        private static View Cover(Element e)
+        {
+            if (!(e is View view) || view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view.Width <= 0 || !(view.Parent is Layout<View> layout)) return null;
+            Point middle = view.Bounds.Center;
+            return layout.Children.Skip(layout.Children.IndexOf(view) + 1).LastOrDefault(c => c.IsVisible && c.IsEnabled && c.Bounds.Contains(middle) && c.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
         }
 
         private static View FindPan(Element e)

@@ -1,6 +1,6 @@
 // Stand-in for a phone's screen: instead of drawing, it lists the page in front as text (title, toolbar, each
 // visible element with its AutomationId or x:Name and its text or value, list items, an open alert) and finds
-// elements by id, name or visible text for the finger. It draws nothing.
+// elements by id, name, visible text or image file for the finger. It draws nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -102,6 +102,7 @@ namespace FormsHost
                 string id = string.IsNullOrEmpty(item.AutomationId) ? NameOf(item) : item.AutomationId;
                 var node = new Node { Element = item, Id = id, Line = "[toolbar]" + (id != null ? " #" + id : string.Empty) + Quote(item.Text) + Image(item.IconImageSource) + (item.IsEnabled ? string.Empty : " (disabled)") };
                 if (!string.IsNullOrEmpty(item.Text)) node.Texts.Add(item.Text.Trim());
+                if (item.IconImageSource is FileImageSource icon && !string.IsNullOrEmpty(icon.File)) node.Texts.Add(icon.File);
                 nodes.Add(node);
             }
 
@@ -155,7 +156,7 @@ namespace FormsHost
             {
                 var node = new Node { Element = e, Depth = depth++, Id = id };
                 node.Line = e.GetType().Name + (id != null ? " #" + id : string.Empty) + Quote(text) + extra + touch + (show && e is VisualElement v && !v.IsEnabled ? " (disabled)" : string.Empty);
-                node.Texts.AddRange(new[] { text, (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, (e as Picker)?.Title }.Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Trim()));
+                node.Texts.AddRange(new[] { text, (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, (e as Picker)?.Title, ((e as Image)?.Source as FileImageSource)?.File }.Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Trim()));
                 nodes.Add(node);
                 foreach (Span span in (e as Label)?.FormattedText?.Spans.Where(s => s.GestureRecognizers.Count > 0 && !string.IsNullOrEmpty(s.Text)) ?? new Span[0])
                 {

@@ -70,11 +70,8 @@ namespace LeadershipOIApp.Repositories
                 }
 
                 profile.CountryVisitIds = $"{profile.CountryVisitIds},{country.ISO2}";
-                bool updated = await UpdateProfileAsync();
-                if (updated)
-                {
-                    SaveProfile(profile);
-                }
+                SaveProfile(profile);
+                await UpdateProfileAsync();
             }
         }
     }
