@@ -296,7 +296,15 @@ namespace FormsHost
         {
             if (element.IsPlatformEnabled) return;
             element.FocusChangeRequested += OnFocusChangeRequested;
+            if (element is NavigationPage navigation) ((INavigationPageController)navigation).PopRequested += (sender, args) => args.Task = Transition();
             element.IsPlatformEnabled = true;
+        }
+
+        /// <summary>As a navigation renderer does, a popped page leaves the stack once its transition ends (here: the next turn of the main thread), not at once.</summary>
+        private static async System.Threading.Tasks.Task<bool> Transition()
+        {
+            await System.Threading.Tasks.Task.Yield();
+            return true;
         }
 
         /// <summary>Pages from the top of the modal stack (or MainPage) down to the one in front.</summary>

@@ -102,6 +102,7 @@ namespace FormsHost
                 string id = string.IsNullOrEmpty(item.AutomationId) ? NameOf(item) : item.AutomationId;
                 var node = new Node { Element = item, Id = id, Line = "[toolbar]" + (id != null ? " #" + id : string.Empty) + Quote(item.Text) + Image(item.IconImageSource) + (item.IsEnabled ? string.Empty : " (disabled)") };
                 if (!string.IsNullOrEmpty(item.Text)) node.Texts.Add(item.Text.Trim());
+                if (item.IconImageSource is FileImageSource icon && !string.IsNullOrEmpty(icon.File)) node.Texts.Add(icon.File);
                 nodes.Add(node);
             }
 
