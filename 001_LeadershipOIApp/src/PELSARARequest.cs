@@ -281,6 +281,7 @@ namespace LeadershipOIApp
             switch (methodEnum)
             {
                 case MethodsEnum.GET:
+                case MethodsEnum.POST:
                 case MethodsEnum.PUT:
                     await this.WriteHttpBodyAsync<T>(lasthttpBodyObj);
                     break;

@@ -15,6 +15,8 @@ namespace LeadershipOIApp.Linux.Services
 
         public async Task<string> Load(string entityStore)
         {
+            // Yields to the main loop first, as a phone's storage does, so the screen updates meanwhile.
+            await Task.Yield();
             var path = GetPath(entityStore);
             return File.Exists(path) ? await File.ReadAllTextAsync(path) : null;
         }

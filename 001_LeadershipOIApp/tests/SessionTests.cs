@@ -1,0 +1,286 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using FormsHost;
+using LeadershipOIApp.Data;
+using LeadershipOIApp.Localized;
+using LeadershipOIApp.Repositories.Interfaces;
+using LeadershipOIApp.Services.Interfaces;
+using LeadershipOIApp.WebServices.Models;
+using LeadershipOIApp.WebServices.Requests.Interfaces;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace LeadershipOIApp.Tests
+{
+    /// <summary>
+    /// Start, version check, migration of the former files, sign-in, log-out and session upkeep.
+    /// </summary>
+    public class SessionTests : IDisposable
+    {
+        private const string UpdateMessage = "Please update to continue using Lead Adviser";
+
+        public SessionTests() => ForgetProfilePages();
+
+        public void Dispose() => ForgetProfilePages();
+
+        #region Jobs
+
+        [Fact]
+        public void AnOutdatedAppAsksForTheUpdateAndClosesWhenAnswered()
+        {
+            using (var s = new AppSession(start: false))
+            {
+                Api.SetSettings("{\"AppMinVersion\": {\"Linux\": \"9.0.0\"}}");
+                s.Start();
+
+                Assert.True(Phone.WaitFor(() => Phone.OpenAlert?.Message == UpdateMessage, TimeSpan.FromSeconds(15)), s.Screen);
+                Assert.Equal("Lead Adviser 9.0.0 Available", Phone.OpenAlert.Title);
+                Phone.Ok();
+                Assert.True(Phone.WaitFor(() => Phone.HasQuit, TimeSpan.FromSeconds(5)));
+            }
+        }
+
+        [Fact]
+        public void LegacyFilesMoveIntoTheNewDatabase()
+        {
+            using (var s = new AppSession(start: false))
+            {
+                // Written as the former app version stored them, before the database exists.
+                Func<string, VisitStatus, bool, VisitModel> visit = (id, status, dirty) =>
+                    new VisitModel { UniqueId = id, StatusId = status, IsDirty = dirty, UserLogin = s.Account, City = "City " + id, LocationName = "Plant" };
+                var file = new VisitsModel();
+                file.visits.Add(visit("draft", VisitStatus.Draft, false));
+                file.visits.Add(visit("draft", VisitStatus.Draft, true));
+                file.visits.Add(visit("edited", VisitStatus.Published, true));
+                file.visits.Add(visit("done", VisitStatus.Published, false));
+                var storage = new Linux.Services.StorageService();
+                storage.Save("VisitsModelV2", JsonConvert.SerializeObject(file)).Wait();
+                storage.Save("ProfileModelV2", JsonConvert.SerializeObject(new ProfileModel { Login = s.Account, Email = s.Account, JobTitle = "Old title" })).Wait();
+                Assert.False(File.Exists(Path.Combine(s.DataDir, GlobalAppVariables.DB_NAME)));
+
+                s.Start();
+                s.See("SaveProfileButton");
+
+                Assert.False(File.Exists(Path.Combine(s.DataDir, "VisitsModelV2")));
+                Assert.False(File.Exists(Path.Combine(s.DataDir, "ProfileModelV2")));
+                using (var db = new MobileDbContext())
+                {
+                    Assert.Equal(new[] { "draft", "edited" }, db.Visits.Select(v => v.Id).OrderBy(v => v).ToArray());
+                    Assert.Equal(s.Account, db.UserProfiles.Single().Login);
+                }
+
+                var local = s.Resolve<IVisitsRepository>().GetLocalVisits();
+                Assert.Equal(new[] { "City draft", "City edited" }, local.Select(v => v.City).OrderBy(c => c).ToArray());
+            }
+        }
+
+        [Fact]
+        public void SignInFailsWithoutAnAccountAndASignedInUserGoesStraightThrough()
+        {
+            using (var s = new AppSession(start: false))
+            {
+                Environment.SetEnvironmentVariable("STANDIN_ACCOUNT", null);
+                s.Start();
+                s.See("Failed to login. Please restart app");
+
+                Environment.SetEnvironmentVariable("STANDIN_ACCOUNT", s.Account);
+                s.Start();
+                SeeProfilePage(s);
+                FillProfile(s);
+
+                // No interactive sign-in is possible now: the kept account has to do.
+                Environment.SetEnvironmentVariable("STANDIN_ACCOUNT", null);
+                s.Start();
+                s.See("VisitsList");
+                Assert.IsNotType<Views.LoginPage>(Phone.App.MainPage);
+            }
+        }
+
+        [Fact]
+        public void LogOutForgetsTheUserAndShowsTheLoginPage()
+        {
+            using (var s = new AppSession())
+            {
+                SeeProfilePage(s);
+                FillProfile(s);
+                s.Start();
+                s.See("VisitsList");
+
+                Environment.SetEnvironmentVariable("STANDIN_ACCOUNT", null);
+                Phone.Menu();
+                Phone.Tap("LogoutButton");
+                s.See("Do you want to log out?");
+                Phone.Tap("Log out[2]");
+
+                s.See("Failed to login. Please restart app");
+                Assert.IsType<Views.LoginPage>(Phone.App.MainPage);
+                Assert.False(s.Resolve<IUserService>().IsLoggedIn);
+                Assert.DoesNotContain(s.Account, File.ReadAllText(Path.Combine(s.DataDir, "msal_accounts.json")));
+                using (var db = new MobileDbContext())
+                {
+                    Assert.Empty(db.UserProfiles);
+                }
+            }
+        }
+
+        [Fact]
+        public void AnExpiredTokenIsRefreshedAndThePostRetriedWithItsBody()
+        {
+            using (var s = new AppSession())
+            {
+                SeeProfilePage(s);
+                var users = s.Resolve<IUserService>();
+                Environment.SetEnvironmentVariable("STANDIN_TOKEN_LIFETIME", "2");
+
+                // The API counts whole seconds: just after the token's last whole second it answers
+                // 409 while the app still holds the token as valid.
+                DateTimeOffset expiresOn;
+                do
+                {
+                    Assert.True(OnMain(() => users.LoginAsync("test")));
+                    expiresOn = (DateTimeOffset)users.GetType().GetProperty("TokenExpiresOn").GetValue(users);
+                }
+                while (expiresOn.Millisecond < 500);
+                var oldToken = users.Token;
+                var apiExpiry = DateTimeOffset.FromUnixTimeSeconds(expiresOn.ToUnixTimeSeconds());
+                Thread.Sleep(apiExpiry - DateTimeOffset.UtcNow + TimeSpan.FromMilliseconds(50));
+
+                var answer = OnMain(() => s.Resolve<IVisitRequest>().CreateVisit(new VisitModel { UniqueId = "retried", UserLogin = s.Account, City = "Lyon" }));
+
+                Assert.NotEqual(oldToken, users.Token);
+                Assert.True(answer.IsValid, JsonConvert.SerializeObject(answer.Error));
+                Assert.Equal("Lyon", answer.visits[0].City);
+                Assert.True(answer.visits[0].Id > 0);
+                Assert.Contains("Need to refresh token [OK]", File.ReadAllText(Path.Combine(s.DataDir, "appcenter.log")));
+            }
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Theory]
+        [InlineData("1.9.0", "1.10.0", false, false)]
+        [InlineData("1.2.0", "1.2", false, true)]
+        [InlineData("1.2.0", "1.2.0", false, false)]
+        [InlineData("not-a-version", "1.0.0", false, false)]
+        [InlineData("9.0.0", "1.0.0", true, false)]
+        public void TheMinimumVersionDecidesWhetherTheAppGoesOn(string minVersion, string appVersion, bool offline, bool update)
+        {
+            using (var s = new AppSession(start: false))
+            {
+                Api.SetSettings("{\"AppMinVersion\": {\"Linux\": \"" + minVersion + "\"}}");
+                Environment.SetEnvironmentVariable("STANDIN_OFFLINE", offline ? "1" : null);
+                var before = Phone.Alerts.Count;
+                ResetApp();
+                Phone.Start(() =>
+                {
+                    var app = Linux.Program.CreateApp();
+                    GlobalAppVariables.AppVersion = appVersion;
+                    return app;
+                });
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage is Views.LoginPage || Phone.CurrentPage is Views.ProfilePage, TimeSpan.FromSeconds(15)));
+
+                Assert.Equal(update, Phone.Alerts.Skip(before).Any(a => a.Message == UpdateMessage));
+                Assert.False(Phone.HasQuit);
+            }
+        }
+
+        [Fact]
+        public void ARefusedTokenLeadsBackToTheLoginPage()
+        {
+            using (var s = new AppSession())
+            {
+                SeeProfilePage(s);
+                var users = s.Resolve<IUserService>();
+                users.GetType().GetProperty("Token").SetValue(users, "revoked");
+
+                // No one can sign in again, so the login page stays.
+                Microsoft.Identity.Client.StandInBrowserSession.Clear();
+                Environment.SetEnvironmentVariable("STANDIN_ACCOUNT", null);
+                var answer = OnMain(() => s.Resolve<IVisitRequest>().GetVisits());
+
+                Assert.Equal("-1003", answer.Error.ErrorCode);
+                s.See("Failed to login. Please restart app");
+                Assert.IsType<Views.LoginPage>(Phone.App.MainPage);
+            }
+        }
+
+        [Fact]
+        public void WithoutInternetRequestsAnswerNoInternet()
+        {
+            using (var s = new AppSession())
+            {
+                SeeProfilePage(s);
+                Environment.SetEnvironmentVariable("STANDIN_OFFLINE", "1");
+                var noInternet = "ErrorNoInternetMsg".ProvideValue();
+
+                var visits = OnMain(() => s.Resolve<IVisitRequest>().GetVisits());
+                var status = OnMain(() => s.Resolve<IProfileRequest>().StartUpdateRequestAsync(s.Resolve<IUserService>().GetProfileModel()));
+                var login = OnMain(() => s.Resolve<ILoginRequest>().StartRequestAsync(s.Resolve<IUserService>().Token));
+
+                Assert.Equal("There is no internet connection. Please try again later.", noInternet);
+                Assert.Equal(new[] { noInternet, noInternet, noInternet }, new[] { visits.Error.ErrorMessage, status.Error.ErrorMessage, login.Error.ErrorMessage });
+            }
+        }
+
+        #endregion
+
+        #region Helpers
+
+        private static void ForgetProfilePages()
+        {
+            // Profile pages of apps started earlier in this process stay subscribed to the language
+            // message and would reload into this test's database; on a phone each start is a new process.
+            var center = Xamarin.Forms.MessagingCenter.Instance;
+            var subscriptions = (System.Collections.IDictionary)center.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(center);
+            foreach (System.Collections.IList list in subscriptions.Values)
+            {
+                foreach (var subscription in list.Cast<object>().ToList())
+                {
+                    var subscriber = (WeakReference)subscription.GetType().GetProperty("Subscriber").GetValue(subscription);
+                    if (subscriber.Target is ViewModels.ProfilePageViewModel) list.Remove(subscription);
+                }
+            }
+        }
+
+        /// <summary>Waits until the new user's profile page has loaded.</summary>
+        private static void SeeProfilePage(AppSession s)
+        {
+            s.See(s.Account);
+            Assert.True(Phone.WaitFor(() => Phone.CurrentPage is Views.ProfilePage page && !((ViewModels.ProfilePageViewModel)page.BindingContext).IsBusy, TimeSpan.FromSeconds(15)));
+        }
+
+        /// <summary>Fills the signed-in user's profile on the API and on the device, as the profile page would.</summary>
+        private static void FillProfile(AppSession s)
+        {
+            var users = s.Resolve<IUserService>();
+            var profile = users.GetProfileModel();
+            profile.JobTitle = "Site lead";
+            profile.CountryRegistrationId = "1";
+            profile.CountryVisitIds = "1";
+            profile.RegionId = "EUR";
+            profile.LineOfBusinessId = "1";
+            profile.ManagerEmail = "manager@pelsara.com";
+            Assert.True(OnMain(() => s.Resolve<IProfileRequest>().StartUpdateRequestAsync(profile)).IsValid);
+            ((Services.UserService)users).SaveProfile(profile);
+        }
+
+        private static T OnMain<T>(Func<System.Threading.Tasks.Task<T>> call) => Phone.Main.Invoke(call).GetAwaiter().GetResult();
+
+        /// <summary>As AppSession.Start, for a start that changes what the head set.</summary>
+        private static void ResetApp()
+        {
+            if (Phone.App != null && !Phone.HasQuit) Phone.Quit();
+            foreach (var name in new[] { "container", "currentMasterPage" })
+            {
+                typeof(App).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
+
+        #endregion
+    }
+}
