@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using FormsHost;
 using Microsoft.AspNetCore.Builder;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,6 +51,7 @@ namespace LeadershipOIApp.Tests
         public AppSession(bool start = true, string account = "")
         {
             Api.Ensure();
+            ForgetProfilePages();
             DataDir = Directory.CreateTempSubdirectory("leadershipoi-app-").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDir);
             Account = account == "" ? $"tester{++count}.{Guid.NewGuid().ToString("N").Substring(0, 6)}@pelsara.com" : account;
@@ -82,6 +85,19 @@ namespace LeadershipOIApp.Tests
         public void Dispose()
         {
             if (Phone.App != null && !Phone.HasQuit) Phone.Quit();
+            ForgetProfilePages();
+        }
+
+        /// <summary>
+        /// Profile pages of apps started earlier in this process stay subscribed to the language message and would
+        /// reload into the next test's database; on a phone each start is a new process.
+        /// </summary>
+        private static void ForgetProfilePages()
+        {
+            var subscriptions = (IDictionary)typeof(MessagingCenter).GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MessagingCenter.Instance);
+            subscriptions.Values.Cast<IEnumerable>().SelectMany(list => list.Cast<object>())
+                .Select(sub => ((WeakReference)sub.GetType().GetProperty("Subscriber").GetValue(sub)).Target)
+                .OfType<ViewModels.ProfilePageViewModel>().Distinct().ToList().ForEach(m => m.Dispose());
         }
     }
 }

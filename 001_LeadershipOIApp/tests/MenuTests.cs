@@ -7,12 +7,8 @@ using Xunit;
 
 namespace LeadershipOIApp.Tests
 {
-    public class MenuTests : System.IDisposable
+    public class MenuTests
     {
-        public MenuTests() => ApiProfile.DisposeEarlierProfileViewModels();
-
-        public void Dispose() => ApiProfile.DisposeEarlierProfileViewModels();
-
         [Fact]
         public void TipsShowTheirCarouselFromTheListsInfoIconAndFromTheMenu()
         {

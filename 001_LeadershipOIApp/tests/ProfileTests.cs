@@ -45,27 +45,10 @@ namespace LeadershipOIApp.Tests
             session.See("CreateVisitButton");
             return session;
         }
-
-        /// <summary>
-        /// The tests' process outlives each app: a ProfilePageViewModel of an earlier session still listens for
-        /// "LocalizationUpdated" and would reload its lists into the next session's database. A new process has none.
-        /// </summary>
-        public static void DisposeEarlierProfileViewModels()
-        {
-            var subscriptions = (IDictionary)typeof(MessagingCenter).GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MessagingCenter.Instance);
-            var models = subscriptions.Values.Cast<IEnumerable>().SelectMany(list => list.Cast<object>())
-                .Select(sub => ((WeakReference)sub.GetType().GetProperty("Subscriber").GetValue(sub)).Target)
-                .OfType<ViewModels.ProfilePageViewModel>().Distinct().ToList();
-            models.ForEach(m => m.Dispose());
-        }
     }
 
-    public class ProfileTests : IDisposable
+    public class ProfileTests
     {
-        public ProfileTests() => ApiProfile.DisposeEarlierProfileViewModels();
-
-        public void Dispose() => ApiProfile.DisposeEarlierProfileViewModels();
-
         /// <summary>Waits for the profile page's lists (the language picker shows the profile's language once they are in).</summary>
         private static void SeeProfilePage(AppSession s)
         {

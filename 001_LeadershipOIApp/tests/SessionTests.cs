@@ -18,13 +18,9 @@ namespace LeadershipOIApp.Tests
     /// <summary>
     /// Start, version check, migration of the former files, sign-in, log-out and session upkeep.
     /// </summary>
-    public class SessionTests : IDisposable
+    public class SessionTests
     {
         private const string UpdateMessage = "Please update to continue using Lead Adviser";
-
-        public SessionTests() => ForgetProfilePages();
-
-        public void Dispose() => ForgetProfilePages();
 
         #region Jobs
 
@@ -230,22 +226,6 @@ namespace LeadershipOIApp.Tests
         #endregion
 
         #region Helpers
-
-        private static void ForgetProfilePages()
-        {
-            // Profile pages of apps started earlier in this process stay subscribed to the language
-            // message and would reload into this test's database; on a phone each start is a new process.
-            var center = Xamarin.Forms.MessagingCenter.Instance;
-            var subscriptions = (System.Collections.IDictionary)center.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(center);
-            foreach (System.Collections.IList list in subscriptions.Values)
-            {
-                foreach (var subscription in list.Cast<object>().ToList())
-                {
-                    var subscriber = (WeakReference)subscription.GetType().GetProperty("Subscriber").GetValue(subscription);
-                    if (subscriber.Target is ViewModels.ProfilePageViewModel) list.Remove(subscription);
-                }
-            }
-        }
 
         /// <summary>Waits until the new user's profile page has loaded.</summary>
         private static void SeeProfilePage(AppSession s)

@@ -11,7 +11,7 @@ namespace LeadershipOIApp.Tests
             using (var session = new AppSession())
             {
                 session.See("SaveProfileButton");
-                Assert.Contains(session.Account, session.Screen);
+                session.See(session.Account);
             }
         }
     }
