@@ -527,7 +527,7 @@ namespace FormsHost
                 Appeared.Clear();
                 Appeared.AddRange(front);
                 gone.ForEach(p => p.SendDisappearing());
-                come.ForEach(p => p.SendAppearing());
+                come.ForEach(p => { Log.WriteLine($"[phone] {p.GetType().Name} \"{p.Title}\" appears"); p.SendAppearing(); });
             }
         }
 
