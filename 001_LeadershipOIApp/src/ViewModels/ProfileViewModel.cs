@@ -101,8 +101,8 @@ namespace LeadershipOIApp.ViewModels
             }
         }
 
-        public string JobTitle { get => Data.JobTitle; set { if (SetProperty(ref jobTitle, value) && JobTitle != null) Data.JobTitle = JobTitle; } }
+        public string JobTitle { get => Data.JobTitle; set { if (SetProperty(ref jobTitle, value) && jobTitle != null) Data.JobTitle = jobTitle; } }
 
-        public string ManagerEmail { get => Data.ManagerEmail; set { if (SetProperty(ref managerEmail, value) && ManagerEmail != null) Data.ManagerEmail = ManagerEmail; } }
+        public string ManagerEmail { get => Data.ManagerEmail; set { if (SetProperty(ref managerEmail, value) && managerEmail != null) Data.ManagerEmail = managerEmail; } }
     }
 }
