@@ -2,8 +2,12 @@ using LeadershipOIApp.Core;
 using LeadershipOIApp.Helpers;
 using LeadershipOIApp.Localized;
 using LeadershipOIApp.Services.Interfaces;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading.Tasks;
 
 namespace LeadershipOIApp.WebServices.Requests
 {
@@ -48,6 +52,52 @@ namespace LeadershipOIApp.WebServices.Requests
                 client.DefaultRequestHeaders.Remove("Authorization");
 
             client.DefaultRequestHeaders.Add("Authorization", this.Token);
+        }
+
+        /// <summary>
+        /// Sends the request with a current bearer token and reads the answer as T. A missing
+        /// connection or a failed request gives an error model (Error set).
+        /// </summary>
+        protected async Task<T> SendModelAsync<T>(string caller, HttpMethod method, string url, Func<HttpContent> content = null) where T : PelsaraModel, new()
+        {
+            var connection = await NetworkAvailabilityHelpers.IsConnected(this.userService);
+            if (connection == ConnectionStatusEnum.NO_WIFI)
+            {
+                return PelsaraModel.GetErrorModel<T>("-1008", "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
+            }
+            else if (connection != ConnectionStatusEnum.OK)
+            {
+                return PelsaraModel.GetErrorModel<T>("-1007", "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
+            }
+
+            try
+            {
+                await this.userService.RefreshTokenIfNeeded(caller);
+                this.CheckToken();
+
+                using (var request = new HttpRequestMessage(method, url) { Content = content?.Invoke() })
+                using (var response = await this.client.SendAsync(request))
+                {
+                    var body = await response.Content.ReadAsStringAsync();
+                    if (response.IsSuccessStatusCode)
+                    {
+                        return JsonConvert.DeserializeObject<T>(body);
+                    }
+
+                    this.logger.Log($"[{this.GetType().Name}] Failed Request", new Dictionary<string, string>() {
+                        { method.Method, url },
+                        { "StatusCode", ((int)response.StatusCode).ToString() }
+                    });
+
+                    return PelsaraModel.GetErrorModel<T>("-1000", "ErrorServerTitle".ProvideValue(), $"{(int)response.StatusCode} {response.ReasonPhrase}");
+                }
+            }
+            catch (Exception e)
+            {
+                this.logger.Log($"[{this.GetType().Name}] Failed Request", e);
+
+                return PelsaraModel.GetErrorModel<T>("-1004", "ErrorServerTitle".ProvideValue(), e.Message);
+            }
         }
     }
 }
