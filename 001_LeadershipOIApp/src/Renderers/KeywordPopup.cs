@@ -77,20 +77,7 @@ namespace LeadershipOIApp.Renderers
                 }
             }
 
-            PELSARAButton button = new PELSARAButton()
-            {
-                Text = "CancelButton".ProvideValue(),
-                TextColor = Color.FromHex("#383838"),
-                FontAttributes = FontAttributes.Bold,
-                FontFamily = "RobotoCondensed-Bold.ttf",
-                FontSize = 14,
-                BorderColor = Color.Transparent,
-                BackgroundColor = Color.FromHex("#eb661d"),
-                ColorType = ColorTypeEnum.Orange,
-                HorizontalOptions = LayoutOptions.End,
-                WidthRequest = 80,
-                HeightRequest = 38
-            };
+            PELSARAButton button = CreateButton("CancelButton".ProvideValue(), LayoutOptions.End);
             button.Clicked += BtnClicked;
 
             StackLayout card = new StackLayout()

@@ -104,36 +104,10 @@ namespace LeadershipOIApp.Core.Controls
                 countriesStack.Children.Add(row);
             }
 
-            PELSARAButton button = new PELSARAButton()
-            {
-                Text = "CancelButton".ProvideValue(),
-                TextColor = Color.FromHex("#383838"),
-                FontAttributes = FontAttributes.Bold,
-                FontFamily = "RobotoCondensed-Bold.ttf",
-                FontSize = 14,
-                BorderColor = Color.Transparent,
-                BackgroundColor = Color.FromHex("#eb661d"),
-                ColorType = ColorTypeEnum.Orange,
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                WidthRequest = 80,
-                HeightRequest = 38
-            };
+            PELSARAButton button = CreateButton("CancelButton".ProvideValue(), LayoutOptions.StartAndExpand);
             button.Clicked += BtnClicked;
 
-            btnOk = new PELSARAButton()
-            {
-                Text = "OKButton".ProvideValue(),
-                TextColor = Color.FromHex("#383838"),
-                FontAttributes = FontAttributes.Bold,
-                FontFamily = "RobotoCondensed-Bold.ttf",
-                FontSize = 14,
-                BorderColor = Color.Transparent,
-                BackgroundColor = Color.FromHex("#eb661d"),
-                ColorType = ColorTypeEnum.Orange,
-                HorizontalOptions = LayoutOptions.EndAndExpand,
-                WidthRequest = 80,
-                HeightRequest = 38
-            };
+            btnOk = CreateButton("OKButton".ProvideValue(), LayoutOptions.EndAndExpand);
             btnOk.Clicked += BtnClicked;
 
             PELSARALabel popupTitle = new PELSARALabel()

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using LeadershipOIApp.Renderers;
 using Xamarin.Forms;
 
 namespace LeadershipOIApp.Helpers.Popup
@@ -33,6 +34,27 @@ namespace LeadershipOIApp.Helpers.Popup
         public void Close()
         {
             PELSARAPopups.Close(this);
+        }
+
+        /// <summary>
+        /// An orange button as the popups draw them.
+        /// </summary>
+        protected static PELSARAButton CreateButton(string text, LayoutOptions horizontalOptions)
+        {
+            return new PELSARAButton()
+            {
+                Text = text,
+                TextColor = Color.FromHex("#383838"),
+                FontAttributes = FontAttributes.Bold,
+                FontFamily = "RobotoCondensed-Bold.ttf",
+                FontSize = 14,
+                BorderColor = Color.Transparent,
+                BackgroundColor = Color.FromHex("#eb661d"),
+                ColorType = ColorTypeEnum.Orange,
+                HorizontalOptions = horizontalOptions,
+                WidthRequest = 80,
+                HeightRequest = 38
+            };
         }
     }
 }
