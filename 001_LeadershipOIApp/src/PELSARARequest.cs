@@ -280,7 +280,6 @@ namespace LeadershipOIApp
 
             switch (methodEnum)
             {
-                case MethodsEnum.GET:
                 case MethodsEnum.POST:
                 case MethodsEnum.PUT:
                     await this.WriteHttpBodyAsync<T>(lasthttpBodyObj);

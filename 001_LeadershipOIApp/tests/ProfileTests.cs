@@ -72,7 +72,12 @@ namespace LeadershipOIApp.Tests
             {
                 SeeProfilePage(s);
                 Assert.Contains("\"Job title\"", s.Screen);
-                FillAllButCountriesOfVisit("  boss@pelsara.com ");
+                FillAllButCountriesOfVisit("b");
+                // typed on, as each keystroke adds to the field: the fields show the whole text
+                Phone.Type("jobTitleEntry", "Site lead");
+                Phone.Type("managerEmailEntry", "  boss@pelsara.com ");
+                Assert.Contains("#jobTitleEntry \"Site lead\"", s.Screen);
+                Assert.Contains("#managerEmailEntry \"  boss@pelsara.com \"", s.Screen);
                 Phone.Tap("changeCountryVisits");
                 Phone.Tap("Germany");
                 Phone.Tap("Spain");
@@ -88,7 +93,7 @@ namespace LeadershipOIApp.Tests
                 Assert.Equal("FR", (string)profile["CountryRegistrationId"]);
                 Assert.Equal("EUR", (string)profile["RegionId"]);
                 Assert.Equal("HC", (string)profile["LineOfBusinessId"]);
-                Assert.Equal("Site manager", (string)profile["JobTitle"]);
+                Assert.Equal("Site lead", (string)profile["JobTitle"]);
                 Assert.Equal("boss@pelsara.com", (string)profile["ManagerEmail"]);
                 Assert.Equal("DE,ES", (string)profile["CountryVisitIds"]);
             }

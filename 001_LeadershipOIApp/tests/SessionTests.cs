@@ -122,13 +122,18 @@ namespace LeadershipOIApp.Tests
             }
         }
 
-        [Fact]
-        public void AnExpiredTokenIsRefreshedAndThePostRetriedWithItsBody()
+        [Theory]
+        [InlineData(MethodsEnum.POST)]
+        [InlineData(MethodsEnum.GET)]
+        public void AnExpiredTokenIsRefreshedAndTheRequestRetriedAsSent(MethodsEnum method)
         {
             using (var s = new AppSession())
             {
                 SeeProfilePage(s);
                 var users = s.Resolve<IUserService>();
+                var visits = s.Resolve<IVisitRequest>();
+                var visit = new VisitModel { UniqueId = "retried", UserLogin = s.Account, City = "Lyon" };
+                if (method == MethodsEnum.GET) Assert.True(OnMain(() => visits.CreateVisit(visit)).IsValid);
                 Environment.SetEnvironmentVariable("STANDIN_TOKEN_LIFETIME", "2");
 
                 // The API counts whole seconds: just after the token's last whole second it answers
@@ -144,7 +149,7 @@ namespace LeadershipOIApp.Tests
                 var apiExpiry = DateTimeOffset.FromUnixTimeSeconds(expiresOn.ToUnixTimeSeconds());
                 Thread.Sleep(apiExpiry - DateTimeOffset.UtcNow + TimeSpan.FromMilliseconds(50));
 
-                var answer = OnMain(() => s.Resolve<IVisitRequest>().CreateVisit(new VisitModel { UniqueId = "retried", UserLogin = s.Account, City = "Lyon" }));
+                var answer = OnMain(() => method == MethodsEnum.POST ? visits.CreateVisit(visit) : visits.GetVisits());
 
                 Assert.NotEqual(oldToken, users.Token);
                 Assert.True(answer.IsValid, JsonConvert.SerializeObject(answer.Error));

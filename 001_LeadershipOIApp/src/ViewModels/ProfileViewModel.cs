@@ -101,8 +101,8 @@ namespace LeadershipOIApp.ViewModels
             }
         }
 
-        public string JobTitle { get => Data.JobTitle; set { if (SetProperty(ref jobTitle, value) && jobTitle != null) Data.JobTitle = jobTitle; } }
+        public string JobTitle { get => Data.JobTitle; set { if (value != null) Data.JobTitle = value; SetProperty(ref jobTitle, value); } }
 
-        public string ManagerEmail { get => Data.ManagerEmail; set { if (SetProperty(ref managerEmail, value) && managerEmail != null) Data.ManagerEmail = managerEmail; } }
+        public string ManagerEmail { get => Data.ManagerEmail; set { if (value != null) Data.ManagerEmail = value; SetProperty(ref managerEmail, value); } }
     }
 }
