@@ -211,8 +211,13 @@ namespace LeadershipOIApp
 
                 // Order matters here: the version check runs first, then data moves from files
                 // into the database, and only then is the page chosen, so the choice is made after
-                // the migrated data is in place.
+                // the migrated data is in place. An outdated app stays on its upgrade page.
                 await ValidateAppVersion();
+                if (MainPage is Views.AppUpgradePage)
+                {
+                    return;
+                }
+
                 await MigrateFromFlatFilesToDatabase(container.Resolve<DataServices.Interfaces.IProfileDataService>(), container.Resolve<DataServices.Interfaces.IVisitDataService>(), logger);
                 await SelectPage();
 

@@ -242,6 +242,7 @@ namespace LeadershipOIApp
                     else
                     {
                         logger.Log("[PELSARARequest] Need to refresh token [FAILED] for request", this.Request.Method, this.Request.RequestUri.AbsolutePath);
+                        model = PelsaraModel.GetErrorModel<T>("-1003", "ErrorAuthenticationTitle".ProvideValue(), "ErrorWrongLoginAlertMsg".ProvideValue());
                     }
                 }
 

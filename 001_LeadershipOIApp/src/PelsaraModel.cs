@@ -32,7 +32,7 @@ namespace LeadershipOIApp
                   Check if the app has an error instantiated
                  */
                 if (Error != null) {
-                    isStatusJsonValid = (Error.ErrorCode == null);
+                    isStatusJsonValid = (Error.ErrorCode == null || Error.ErrorCode.Equals("0"));
                 }
                 return isStatusErrorModelValid && isStatusJsonValid;
             }

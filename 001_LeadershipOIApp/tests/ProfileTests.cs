@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using FormsHost;
 using LeadershipOIApp.Helpers;
+using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -124,6 +125,19 @@ namespace LeadershipOIApp.Tests
                     // the culture is process-wide: give the next tests back the English one
                     Phone.Main.Invoke(() => { CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en"); return 0; });
                 }
+            }
+        }
+
+        [Fact]
+        public void AStringMissingFromTheStoredListShowsItsEnglishText()
+        {
+            using (var s = new AppSession())
+            {
+                SeeProfilePage(s);
+                using (var db = new LeadershipOIApp.Data.MobileDbContext()) db.LocalizedStaticStrings.Where(t => t.Key == "ErrorNoInternetMsg").ExecuteDelete();
+                s.Start();
+                SeeProfilePage(s);
+                Assert.Equal("There is no internet connection. Please check your connection and try again.", Visits.Text("ErrorNoInternetMsg"));
             }
         }
 

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using FormsHost;
 using LeadershipOIApp.Data;
 using LeadershipOIApp.Localized;
@@ -10,6 +12,7 @@ using LeadershipOIApp.Repositories.Interfaces;
 using LeadershipOIApp.Services.Interfaces;
 using LeadershipOIApp.Views;
 using LeadershipOIApp.WebServices.Models;
+using LeadershipOIApp.WebServices.Requests.Interfaces;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -111,6 +114,12 @@ namespace LeadershipOIApp.Tests
                 // The visit's country joins the countries of visit, on the device and on the server.
                 Assert.True(Phone.WaitFor(() => (string)Visits.ApiState()["Profiles"][s.Account]["CountryVisitIds"] == "DE,ES", TimeSpan.FromSeconds(10)));
                 using (var db = new MobileDbContext()) Assert.Equal("DE,ES", db.UserProfiles.Single().CountryVisitIds);
+
+                // The same form, given a new visit, shows the slider and not the published banner.
+                Phone.Back();
+                Visits.NewVisit(s, "Porto");
+                Assert.True(Phone.Exists("SlideToPublishSlidingBoxControl"));
+                Assert.False(Phone.Exists("PublishedStackLayoutControl"));
             }
         }
 
@@ -229,13 +238,44 @@ namespace LeadershipOIApp.Tests
                 int before = Visits.Outbox().Length;
                 Phone.Tap(Visits.Text("EmailTheReportButton"));
                 Phone.Type(s.Account, "ann@pelsara.com;bob@example.com");
-                Phone.Tap(Visits.Text("Share"));
+                Phone.Tap(Visits.Text("Share") + "[2]");
                 s.See(Visits.Text("VisitReportEmailed"));
 
                 var mail = File.ReadAllText(Visits.Outbox().OrderBy(f => f).Last());
                 Assert.Equal(before + 1, Visits.Outbox().Length);
                 Assert.Contains("ann@pelsara.com, bob@example.com", mail);
                 Assert.Contains("Antwerp", mail);
+            }
+        }
+
+        [Fact]
+        public void ACancelledOrRefusedSharingIsNotReportedAsSent()
+        {
+            using (var s = Visits.SignedIn())
+            {
+                var visit = Visits.OpenPublished(s, "Namur");
+                int before = Visits.Outbox().Length;
+
+                // Cancelled during the countdown: nothing is sent.
+                Phone.Tap(Visits.Text("EmailTheReportButton"));
+                Phone.Type(s.Account, "ann@pelsara.com");
+                var sharing = Task.Run(() => Phone.Tap(Visits.Text("Share") + "[2]"));
+                Assert.True(SpinWait.SpinUntil(() => Phone.Find(Visits.Text("VisitSentReportTo")) != null, 5000));
+                Phone.Tap(Visits.Text("CancelButton"));
+                sharing.Wait();
+                Phone.WaitIdle();
+                Assert.Equal(before, Visits.Outbox().Length);
+                Assert.False(Phone.Exists(Visits.Text("VisitReportEmailed")));
+
+                // Refused by the server, where the visit is gone: the error, not the confirmation.
+                Assert.True(Phone.Main.Invoke(() => s.Resolve<IVisitRequest>().DeleteVisit(visit.Id)).GetAwaiter().GetResult());
+                Phone.Tap(Visits.Text("EmailTheReportButton"));
+                Phone.Type(s.Account, "ann@pelsara.com");
+                Phone.Tap(Visits.Text("Share") + "[2]");
+                Assert.True(Visits.AlertShown("SharingError"));
+                Phone.Ok();
+                Assert.False(Phone.Exists(Visits.Text("VisitReportEmailed")));
+                Assert.Equal(before, Visits.Outbox().Length);
             }
         }
 
@@ -251,7 +291,7 @@ namespace LeadershipOIApp.Tests
                     int alerts = Phone.Alerts.Count;
                     Phone.Tap(Visits.Text("EmailTheReportButton"));
                     Phone.Type(s.Account, emails);
-                    Phone.Tap(Visits.Text("Share"));
+                    Phone.Tap(Visits.Text("Share") + "[2]");
                     Assert.Equal(Visits.Text("SharingEmailError"), Phone.Alerts.Skip(alerts).Single().Message);
                     Phone.Ok();
                 }

@@ -34,6 +34,8 @@ namespace LeadershipOIApp.Tests
 
                 Assert.True(Phone.WaitFor(() => Phone.OpenAlert?.Message == UpdateMessage, TimeSpan.FromSeconds(15)), s.Screen);
                 Assert.Equal("Lead Adviser 9.0.0 Available", Phone.OpenAlert.Title);
+                // the outdated app stops there: no sign-in or other page takes its place
+                Assert.False(Phone.WaitFor(() => !(Phone.App.MainPage is Views.AppUpgradePage), TimeSpan.FromSeconds(3)), s.Screen);
                 Phone.Ok();
                 Assert.True(Phone.WaitFor(() => Phone.HasQuit, TimeSpan.FromSeconds(5)));
             }
@@ -113,7 +115,10 @@ namespace LeadershipOIApp.Tests
 
                 s.See("Failed to login. Please restart app");
                 Assert.IsType<Views.LoginPage>(Phone.App.MainPage);
-                Assert.False(s.Resolve<IUserService>().IsLoggedIn);
+                var users = s.Resolve<IUserService>();
+                Assert.False(users.IsLoggedIn);
+                Assert.Null(users.UserName);
+                Assert.Null(OnMain(() => users.RefreshTokenIfNeeded("test")));
                 Assert.DoesNotContain(s.Account, File.ReadAllText(Path.Combine(s.DataDir, "msal_accounts.json")));
                 using (var db = new MobileDbContext())
                 {
@@ -183,11 +188,20 @@ namespace LeadershipOIApp.Tests
                     GlobalAppVariables.AppVersion = appVersion;
                     return app;
                 });
-                Assert.True(Phone.WaitFor(() => Phone.CurrentPage is Views.LoginPage || Phone.CurrentPage is Views.ProfilePage, TimeSpan.FromSeconds(15)));
+                Assert.True(Phone.WaitFor(() => Phone.CurrentPage is Views.LoginPage || Phone.CurrentPage is Views.ProfilePage || Phone.OpenAlert?.Message == UpdateMessage, TimeSpan.FromSeconds(15)));
 
                 Assert.Equal(update, Phone.Alerts.Skip(before).Any(a => a.Message == UpdateMessage));
+                Assert.Equal(update, Phone.App.MainPage is Views.AppUpgradePage);
                 Assert.False(Phone.HasQuit);
             }
+        }
+
+        [Fact]
+        public void AModelMarkedSuccessfulIsValid()
+        {
+            var model = new StatusModel();
+            model.SetSuccessfulStatus();
+            Assert.True(model.IsValid);
         }
 
         [Fact]

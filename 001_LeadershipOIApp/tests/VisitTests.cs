@@ -52,6 +52,17 @@ namespace LeadershipOIApp.Tests
                     Assert.False(db.Visits.Single(v => v.Id == published.UniqueId).IsDirty);
                     Assert.Equal(2, db.Visits.Count());
                 }
+
+                // Back from a visit, the list is busy until a visit made on another device is in.
+                var list = (VisitsListPageViewModel)Phone.CurrentPage.BindingContext;
+                Phone.Tap("CreateVisitButton");
+                s.See("CountryPicker");
+                s.Resolve<IVisitRequest>().CreateVisit(Visit("Other device site", status: VisitStatus.Published)).GetAwaiter().GetResult();
+                bool? listedWhenDone = null;
+                list.PropertyChanged += (o, e) => { if (e.PropertyName == "IsBusy" && !list.IsBusy) listedWhenDone = list.Visits[0].Any(v => v.Data.LocationName == "Other device site"); };
+                Phone.Back();
+                Assert.True(Phone.WaitFor(() => listedWhenDone != null, TimeSpan.FromSeconds(15)));
+                Assert.True(listedWhenDone);
             }
         }
 
@@ -60,6 +71,13 @@ namespace LeadershipOIApp.Tests
         {
             using (var s = SignedIn())
             {
+                // A country of visit that the list no longer holds is passed over.
+                using (var db = new MobileDbContext())
+                {
+                    db.UserProfiles.Single().CountryVisitIds = "DE,ES,YU";
+                    db.SaveChanges();
+                }
+
                 Phone.Tap("CreateVisitButton");
                 s.See("CountryPicker");
 
@@ -258,7 +276,7 @@ namespace LeadershipOIApp.Tests
 
                 Restart(s);
                 s.See("Some visits were found twice on this device.");
-                Assert.Contains("Warning", s.Screen);
+                Assert.Contains("WARNING", s.Screen);
             }
         }
 

@@ -24,6 +24,8 @@ namespace Plugin.Media
 
         public bool IsTakePhotoSupported => true;
 
+        public bool IsPickPhotoSupported => true;
+
         public Task<bool> Initialize() => Task.FromResult(true);
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
@@ -129,6 +131,8 @@ namespace Plugin.Media.Abstractions
         bool IsCameraAvailable { get; }
 
         bool IsTakePhotoSupported { get; }
+
+        bool IsPickPhotoSupported { get; }
 
         Task<bool> Initialize();
 

@@ -55,11 +55,13 @@ namespace LeadershipOIApp.Helpers
 		/// <param name="logger">The logger object to use.</param>
          public static Task<T> LogExceptions<T>(this Task task, string logErrorMessage, ILogger logger)
          {
-             // This runs only for faulted tasks and then completes with default(T), so the fault
-             // counts as observed. If the task succeeds or is cancelled, the returned task ends
-             // cancelled.
+             // The returned task completes with default(T) however the task ends, so it can be
+             // awaited; a fault is logged and so counts as observed.
              return task.ContinueWith<T>(t =>
              {
+                 if (!t.IsFaulted)
+                     return default(T);
+
                  // Flatten lifts nested aggregates so each leaf exception gets its own log entry.
                  var aggException = t.Exception?.Flatten();
                  if (aggException != null)
@@ -69,8 +71,7 @@ namespace LeadershipOIApp.Helpers
                      logger.Log(logErrorMessage + " - No Exception available");
 
                  return default(T);
-             },
-                  TaskContinuationOptions.OnlyOnFaulted);
+             });
          }
     }
 }

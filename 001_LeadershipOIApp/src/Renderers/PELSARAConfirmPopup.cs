@@ -65,7 +65,7 @@ namespace LeadershipOIApp.Renderers
                 WidthRequest = 80,
                 HeightRequest = 38
             };
-            btnOk.Text.ToUpper();
+            btnOk.Text = btnOk.Text.ToUpper();
             btnOk.Clicked += BtnClicked;
 
             PELSARAButton button = new PELSARAButton()
@@ -82,7 +82,7 @@ namespace LeadershipOIApp.Renderers
                 WidthRequest = 80,
                 HeightRequest = 38
             };
-            button.Text.ToUpper();
+            button.Text = button.Text.ToUpper();
             button.Clicked += BtnClicked;
 
             Label popupMessage = new Label()
@@ -106,7 +106,7 @@ namespace LeadershipOIApp.Renderers
                 TextColor = Color.FromHex("#383838"),
                 Margin = new Thickness(2)
             };
-            popupTitle.Text.ToUpper();
+            popupTitle.Text = popupTitle.Text.ToUpper();
 
             Label popupProject = new Label()
             {
@@ -202,7 +202,7 @@ namespace LeadershipOIApp.Renderers
                 WidthRequest = 80,
                 HeightRequest = 38
             };
-            button.Text.ToUpper();
+            button.Text = button.Text.ToUpper();
             button.Clicked += BtnClicked;
 
             if (grayBackground)
@@ -238,7 +238,7 @@ namespace LeadershipOIApp.Renderers
                     HeightRequest = 38
                 };
             }
-            btnOk.Text.ToUpper();
+            btnOk.Text = btnOk.Text.ToUpper();
             btnOk.Clicked += BtnClicked;
 
             Label popupMessage = new Label()
@@ -261,7 +261,7 @@ namespace LeadershipOIApp.Renderers
                 TextColor = Color.FromHex("#383838"),
                 Margin = new Thickness(2)
             };
-            popupTitle.Text.ToUpper();
+            popupTitle.Text = popupTitle.Text.ToUpper();
 
             StackLayout card = new StackLayout()
             {
@@ -337,7 +337,7 @@ namespace LeadershipOIApp.Renderers
                 WidthRequest = 80,
                 HeightRequest = 38
             };
-            button.Text.ToUpper();
+            button.Text = button.Text.ToUpper();
             button.Clicked += BtnClicked;
 
             Label popupMessage = new Label
@@ -357,7 +357,7 @@ namespace LeadershipOIApp.Renderers
                 LineBreakMode = LineBreakMode.WordWrap,
                 TextColor = Color.FromHex("#383838")
             };
-            popupEmails.Text.ToUpper();
+            popupEmails.Text = popupEmails.Text.ToUpper();
 
             StackLayout card = new StackLayout()
             {

@@ -26,6 +26,9 @@ namespace LeadershipOIApp.Renderers
         {
             var absolute = new AbsoluteLayout();
             var indicator = CreateLoadingIndicator();
+            AbsoluteLayout.SetLayoutFlags(content, AbsoluteLayoutFlags.All);
+            AbsoluteLayout.SetLayoutBounds(content, new Rectangle(0, 0, 1, 1));
+            absolute.Children.Add(content);
             AbsoluteLayout.SetLayoutFlags(indicator, AbsoluteLayoutFlags.PositionProportional);
             AbsoluteLayout.SetLayoutBounds(indicator, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             absolute.Children.Add(indicator);
@@ -78,13 +81,15 @@ namespace LeadershipOIApp.Renderers
             input.Keyboard = Keyboard.Email;
 
 
-            var title2 = new PELSARALabel { Text = "Share report with :", FontSize = 16, FontFamily = "RobotoCondensed-Bold.ttf", TextColor = Color.FromHex("#383838") };
+            var title2 = new PELSARALabel { Text = title, FontSize = 16, FontFamily = "RobotoCondensed-Bold.ttf", TextColor = Color.FromHex("#383838") };
             title2.Margin = new Thickness(2);
             title2.FontAttributes = FontAttributes.Bold;
             title2.HorizontalOptions = LayoutOptions.Start;
             title2.VerticalOptions = LayoutOptions.Start;
 
             title2.Text = title2.Text.ToUpper();
+
+            var messageLabel = new PELSARALabel { Text = message, FontSize = 14, LineBreakMode = LineBreakMode.WordWrap, TextColor = Color.FromHex("#383838") };
 
             var stackPopup = new StackLayout { Orientation = StackOrientation.Vertical };
             stackPopup.Padding = new Thickness(10);
@@ -93,6 +98,7 @@ namespace LeadershipOIApp.Renderers
             stackPopup.VerticalOptions = LayoutOptions.CenterAndExpand;
             stackPopup.HorizontalOptions = LayoutOptions.FillAndExpand;
             stackPopup.Children.Add(title2);
+            stackPopup.Children.Add(messageLabel);
             var stackInput = new StackLayout { Orientation = StackOrientation.Horizontal };
             stackInput.BackgroundColor = Color.FromHex("b9b9b9");
             stackInput.HorizontalOptions = LayoutOptions.FillAndExpand;

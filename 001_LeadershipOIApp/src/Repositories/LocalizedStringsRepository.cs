@@ -99,7 +99,7 @@ namespace LeadershipOIApp.Repositories
                 localizedString.StringValues == null ||
                 localizedString.StringValues.Count() == 0)
             {
-                return null;
+                return fallbackString;
             }
 
             var localizedStringValue = localizedString.StringValues.FirstOrDefault(v => v.LocaleCode == locale);

@@ -73,7 +73,7 @@ namespace LeadershipOIApp.Services
         /// <returns>Returns a new picture model when a picture is selected. Returns null, if not.</returns>
         public async Task<Picture> PickPictureAsync()
         {
-            if (await CrossMedia.Current.Initialize() && CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+            if (await CrossMedia.Current.Initialize() && CrossMedia.Current.IsPickPhotoSupported)
             {
                 var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions { CompressionQuality = 70, PhotoSize = PhotoSize.Medium });
                 if (file != null)

@@ -122,10 +122,15 @@ namespace LeadershipOIApp.Services
             {
                 await azureAdAuthenticationService.SignOut();
                 this.credentialsService.DeleteCredentials();
+                this.Token = null;
+                this.UserName = null;
                 using (var db = new MobileDbContext())
                 {
                     var existingProfile = db.UserProfiles.AsQueryable().SingleOrDefault();
-                    db.UserProfiles.Remove(existingProfile);
+                    if (existingProfile != null)
+                    {
+                        db.UserProfiles.Remove(existingProfile);
+                    }
                     db.SaveChanges();
                     logger.SetUserName("<logged-out>");
                     return true;

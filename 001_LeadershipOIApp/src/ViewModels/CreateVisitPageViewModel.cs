@@ -166,7 +166,10 @@ namespace LeadershipOIApp.ViewModels
                     foreach (var cv in profile.CountryVisitIds.Split(','))
                     {
                         var country = await this.countriesRepository.GetCountryByIdAsync(cv);
-                        visitcountries.Add(country);
+                        if (country != null)
+                        {
+                            visitcountries.Add(country);
+                        }
                     }
                 }
                 //Add user Country
@@ -259,7 +262,7 @@ namespace LeadershipOIApp.ViewModels
         public void OnNavigatedFrom()
         {
             this.RemoveVisitEventHandlers();
-            if (this.visit.Data.IsDirty)
+            if (this.visit != null && this.visit.Data.IsDirty)
             {
                 this.visitsRepository.SaveLocalVisit(this.Visit.Data.Clone(), "CreateVisitPageViewModel.OnNavigatedFrom");
             }
@@ -339,6 +342,7 @@ namespace LeadershipOIApp.ViewModels
             catch (Exception ex)
             {
                 this.logger.Log("Failed to Share Visit with '" + emails + "'", ex);
+                throw;
             }
             return true;
         }

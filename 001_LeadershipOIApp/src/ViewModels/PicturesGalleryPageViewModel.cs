@@ -142,6 +142,7 @@ namespace LeadershipOIApp.ViewModels
                 }
 
                 this.IsEditing = false;
+                this.SelectedPicturesCount = 0;
 
                 foreach (PictureViewModel viewModel in selectedPictures)
                 {

@@ -62,7 +62,8 @@ namespace LeadershipOIApp.ViewModels
 
         public void OnNavigatedFrom()
         {
-            Profile.Data.PropertyChanged -= OnDataPropertyChanged;
+            if (Profile != null)
+                Profile.Data.PropertyChanged -= OnDataPropertyChanged;
         }
 
         public async void OnNavigatedTo(object argument)

@@ -59,6 +59,7 @@ namespace LeadershipOIApp.ViewModels
         {
             logger.Log("VisitsListPageViewModel.OnNavigatedTo started");
             IsBusy = true;
+            visitsRepository.VisistSaved += VisitsRepositoryOnVisistSaved;
               
             if (firstLoad)
             {
@@ -70,8 +71,6 @@ namespace LeadershipOIApp.ViewModels
             {
                 await UpdatedModifiedVisitsAndRefreshAsync();
             }
-
-            visitsRepository.VisistSaved += VisitsRepositoryOnVisistSaved;
 
             IsBusy = false;
             logger.Log("VisitsListPageViewModel.OnNavigatedTo finished");
@@ -156,7 +155,11 @@ namespace LeadershipOIApp.ViewModels
 
         private Task UpdatedModifiedVisitsAndRefreshAsync()
         {
-            return visitsRepository.UpdateSubmittedVisits().ContinueWith((t) => RefreshVisits("UpdatedModifiedVisitsAndRefreshAsync:AfterUpdateSubmitted").LogExceptions("Refresh Visits after Updating Modified failed", logger));
+            return visitsRepository.UpdateSubmittedVisits().ContinueWith((t) =>
+            {
+                t.LogExceptions("Update Submitted Visits failed", logger);
+                return RefreshVisits("UpdatedModifiedVisitsAndRefreshAsync:AfterUpdateSubmitted").LogExceptions("Refresh Visits after Updating Modified failed", logger);
+            }).Unwrap();
         }
     }
 }

@@ -71,7 +71,7 @@ namespace LeadershipOIApp.Views
                     if (await NetworkAvailabilityHelpers.IsConnected(userService) == ConnectionStatusEnum.OK)
                     {
                         this.DisplayPopup(popup);
-                        popup.ProgressBar.ProgressTo(1.0, 3000, Easing.Linear);
+                        await popup.ProgressBar.ProgressTo(1.0, 3000, Easing.Linear);
                     }
 
                     bool emailSuccessfullySent = false;

@@ -60,7 +60,7 @@ namespace LeadershipOIApp.Views
             TapGestureRecognizer navigationGestureRecognizer = new TapGestureRecognizer();
             navigationGestureRecognizer.Tapped += (s, e) =>
             {
-                this.OnMenuItemTap((s as PELSARALabel).LabelId);
+                this.OnMenuItemTap((s as PELSARALabel).LabelId).LogExceptions("Main Menu item failed", this.logger);
                 this.LogAnalytics("Main Menu", "Tapped", s as PELSARALabel);
             };
 

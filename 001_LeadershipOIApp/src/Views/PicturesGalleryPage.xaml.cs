@@ -16,12 +16,11 @@ namespace LeadershipOIApp.Views
         public PicturesGalleryPage(INavigationService navigationService, ILogger logger) : base(navigationService, logger)
         {
             InitializeComponent();
+            this.SizeChanged += OnSizeChanged;
         }
 
         protected override void OnAppearing()
         {
-            PicturesGrid.MinItemWidth = Math.Floor(Width / 3);
-            PicturesGrid.RowHeight = (int)PicturesGrid.MinItemWidth;
             isFabOpen = false;
             ViewModel.PropertyChanged += OnViewModelPropertyChanged;
             MessagingCenter.Subscribe<PicturesGalleryPageViewModel>(this, "MyItemsChanged", (sender) => { PicturesGrid.ReloadData(); });
@@ -38,6 +37,12 @@ namespace LeadershipOIApp.Views
             ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
             MessagingCenter.Unsubscribe<PicturesGalleryPageViewModel>(this, "MyItemsChanged");
             base.OnDisappearing();
+        }
+
+        private void OnSizeChanged(object sender, EventArgs e)
+        {
+            PicturesGrid.MinItemWidth = Math.Floor(Width / 3);
+            PicturesGrid.RowHeight = (int)PicturesGrid.MinItemWidth;
         }
 
         private void OnPictureTapped(object sender, object e)

@@ -35,8 +35,10 @@ namespace LeadershipOIApp.Views
             // If not published, set the content view to the non-published view
             if (!this.Visit.IsPublished)
             {
-                // Restores the opacity that SwitchToPublishedState fades to zero, so a view given
-                // a new unpublished visit shows the slider and warning again.
+                // Restores the opacity that SwitchToPublishedState fades to zero, and hides the
+                // banner it shows, so a view given a new unpublished visit shows the slider and
+                // warning again.
+                this.PublishedStackLayoutControl.IsVisible = false;
                 this.SlideToPublishSlidingBoxControl.Opacity = 1;
                 this.InfoTextReadyToPublishStackLayoutControl.Opacity = 1;
                 this.InfoTextLabelControl.Text = "";
