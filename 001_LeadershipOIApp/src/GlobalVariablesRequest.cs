@@ -13,7 +13,7 @@ namespace LeadershipOIApp
         public const string ERROR_CODE_JSON_SUCCESS = "0";
         public const string ERROR_CODE_JSON_RESPONSE_SERVER = "-1000";
         public const string ERROR_CODE_JSON_RESPONSE_WEBSERVICE = "-1001";
-        public const string ERROR_CODE_REQUEST_NOT_INSTANCIATED = "-1002";
+        public const string ERROR_CODE_REQUEST_NOT_INSTANTIATED = "-1002";
         public const string ERROR_CODE_REQUEST_NAME_RESOLUTION_FAILURE = "-1003";
         public const string ERROR_CODE_REQUEST_NAME_FAILED = "-1004";
         public const string ERROR_CODE_REQUEST_NO_GPS_COORD = "-1005";

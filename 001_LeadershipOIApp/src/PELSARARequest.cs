@@ -67,7 +67,7 @@ namespace LeadershipOIApp
             // UC - In the case that your session poop while the user is working
             // Need to keep a reference to the last body object set by the user 
             // so that when we try to resend the request we still have it 
-            lasthttpBodyObj = httpBodyObj;
+            lastHttpBodyObj = httpBodyObj;
 
             // if connection is ok
             if (await NetworkAvailabilityHelpers.IsConnected(UserService) == ConnectionStatusEnum.OK)
@@ -271,7 +271,7 @@ namespace LeadershipOIApp
             return model;
         }
 
-        private object lasthttpBodyObj = null;
+        private object lastHttpBodyObj = null;
         private async Task ReCreateRequest<T>() where T : PelsaraModel, new()
         {
             MethodsEnum methodEnum;
@@ -283,7 +283,7 @@ namespace LeadershipOIApp
             {
                 case MethodsEnum.POST:
                 case MethodsEnum.PUT:
-                    await this.WriteHttpBodyAsync<T>(lasthttpBodyObj);
+                    await this.WriteHttpBodyAsync<T>(lastHttpBodyObj);
                     break;
             }
         }

@@ -8,7 +8,7 @@ namespace LeadershipOIApp.Linux.Services
     /// </summary>
     public class ThumbnailService : IThumbnailService
     {
-        public byte[] GenerateThubmnail(byte[] image, int width, int height, int quality)
+        public byte[] GenerateThumbnail(byte[] image, int width, int height, int quality)
         {
             using (var bitmap = Decode(image))
             {

@@ -13,14 +13,14 @@ namespace LeadershipOIApp.Renderers
         bool isDeletable;
         public CustomProgressBar ProgressBar;
 
-        public PELSARAConfirmPopup(string title, string message, string confirmMessage, string cancelMessage, bool isload = false, bool grayBackground = false)
+        public PELSARAConfirmPopup(string title, string message, string confirmMessage, string cancelMessage, bool isLoad = false, bool grayBackground = false)
         {
-            SetPopupContent(title, message, confirmMessage, cancelMessage, isload, grayBackground);
+            SetPopupContent(title, message, confirmMessage, cancelMessage, isLoad, grayBackground);
         }
 
         public PELSARAConfirmPopup(bool deleteFromServer = false)
         {
-            setPopupDeleteContent(deleteFromServer);
+            SetPopupDeleteContent(deleteFromServer);
         }
 
         public PELSARAConfirmPopup(string message, string emails, string cancelMessage)
@@ -48,7 +48,7 @@ namespace LeadershipOIApp.Renderers
             IsRunning = true,
         };
 
-        void setPopupDeleteContent(bool deleteFromServer)
+        void SetPopupDeleteContent(bool deleteFromServer)
         {
             isDeletable = true;
             btnOk = new PELSARAButton()
@@ -185,9 +185,9 @@ namespace LeadershipOIApp.Renderers
             Content = back;
         }
 
-        void SetPopupContent(string title, string message, string confirmMessage, string cancelMessage, bool isload, bool grayBackground)
+        void SetPopupContent(string title, string message, string confirmMessage, string cancelMessage, bool isLoad, bool grayBackground)
         {
-            Loader = isload;
+            Loader = isLoad;
             PELSARAButton button = new PELSARAButton()
             {
                 Text = cancelMessage,

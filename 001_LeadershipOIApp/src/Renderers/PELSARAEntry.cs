@@ -14,12 +14,12 @@ namespace LeadershipOIApp.Renderers
             PlaceholderColor = Color.DarkGray;
             BackgroundColor = Color.White;
             FontFamily = "RobotoCondensed-Light";
-            Isrequired = false;
+            IsRequired = false;
         }
 
         public event EventHandler AutocapitalizationChanged;
 
-        public bool Isrequired
+        public bool IsRequired
         {
             get
             {

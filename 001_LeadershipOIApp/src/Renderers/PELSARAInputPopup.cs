@@ -126,7 +126,7 @@ namespace LeadershipOIApp.Renderers
             }
             prePopupStack.Children.Add(stackPopup);
             Content = prePopupStack;
-            stackPopup.GestureRecognizers.Add(new TapGestureRecognizer((v, o) => DissmissKeyBoard(v, o)));
+            stackPopup.GestureRecognizers.Add(new TapGestureRecognizer((v, o) => DismissKeyboard(v, o)));
             prePopupStack.GestureRecognizers.Add(new TapGestureRecognizer((v, o) => DismissPopup(v, o)));
         }
 
@@ -144,7 +144,7 @@ namespace LeadershipOIApp.Renderers
             Close();
         }
 
-        void DissmissKeyBoard(View v, object o)
+        void DismissKeyboard(View v, object o)
         {
             input.Unfocus();
         }

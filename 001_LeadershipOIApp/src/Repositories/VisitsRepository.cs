@@ -45,7 +45,7 @@ namespace LeadershipOIApp.Repositories
         /// <summary>
         /// Raised after SaveLocalVisit stored a visit.
         /// </summary>
-        public event EventHandler VisistSaved;
+        public event EventHandler VisitSaved;
 
         public bool SavingLocalVisitsInProgress => Volatile.Read(ref this.savingLocalVisits) > 0;
 
@@ -138,7 +138,7 @@ namespace LeadershipOIApp.Repositories
                 Interlocked.Decrement(ref this.savingLocalVisits);
             }
 
-            this.VisistSaved?.Invoke(this, EventArgs.Empty);
+            this.VisitSaved?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>
@@ -419,7 +419,7 @@ namespace LeadershipOIApp.Repositories
         }
 
         /// <summary>
-        /// Adds or replaces the visit's row, without raising VisistSaved.
+        /// Adds or replaces the visit's row, without raising VisitSaved.
         /// </summary>
         private void SaveVisit(VisitModel visit)
         {

@@ -107,7 +107,7 @@ namespace LeadershipOIApp.Services
                         var pictureContent = File.ReadAllBytes(path);
                         if (pictureContent != null && pictureContent.Length > 0)
                         {
-                            var thumbnailContent = this.thumbnailService.GenerateThubmnail(pictureContent, thumbnailWidth, thumbnailHeight, quality);
+                            var thumbnailContent = this.thumbnailService.GenerateThumbnail(pictureContent, thumbnailWidth, thumbnailHeight, quality);
                             if (thumbnailContent != null && thumbnailContent.Length > 0)
                             {
                                 if (File.Exists(thumbnailPath))

@@ -59,26 +59,26 @@ namespace LeadershipOIApp.ViewModels
         {
             logger.Log("VisitsListPageViewModel.OnNavigatedTo started");
             IsBusy = true;
-            visitsRepository.VisistSaved += VisitsRepositoryOnVisistSaved;
+            visitsRepository.VisitSaved += VisitsRepositoryOnVisitSaved;
               
             if (firstLoad)
             {
                 firstLoad = false;
                 await ShowLocalVisits("VisitsListPageViewModel.OnNavigatedTo");
-                await LoadReferenceDataAndUpdatedModifiedVisitsAsync();
+                await LoadReferenceDataAndUpdateModifiedVisitsAsync();
             }
             else 
             {
-                await UpdatedModifiedVisitsAndRefreshAsync();
+                await UpdateModifiedVisitsAndRefreshAsync();
             }
 
             IsBusy = false;
             logger.Log("VisitsListPageViewModel.OnNavigatedTo finished");
         }
 
-        private async void VisitsRepositoryOnVisistSaved(object sender, EventArgs e)
+        private async void VisitsRepositoryOnVisitSaved(object sender, EventArgs e)
         {
-            await RefreshVisits("VisitsRepositoryOnVisistSaved");
+            await RefreshVisits("VisitsRepositoryOnVisitSaved");
         }
 
         private async Task RefreshVisits(string caller)
@@ -118,13 +118,13 @@ namespace LeadershipOIApp.ViewModels
         public void OnNavigatedFrom()
         {
             logger.Log($"VisitsListPageViewModel.OnNavigatedFrom");
-            visitsRepository.VisistSaved -= VisitsRepositoryOnVisistSaved;
+            visitsRepository.VisitSaved -= VisitsRepositoryOnVisitSaved;
             Converters.VisitToColorConverter.ResetMapping();
         }
 
-        private async Task LoadReferenceDataAndUpdatedModifiedVisitsAsync()
+        private async Task LoadReferenceDataAndUpdateModifiedVisitsAsync()
         {
-            logger.Log($"VisitsListPageViewModel.LoadReferenceDataAndUpdatedModifiedVisitsAsync started");
+            logger.Log($"VisitsListPageViewModel.LoadReferenceDataAndUpdateModifiedVisitsAsync started");
             // force referential data reload
             regionsRepository.ClearCache();
             countriesRepository.ClearCache();
@@ -137,7 +137,7 @@ namespace LeadershipOIApp.ViewModels
                 countriesRepository.GetCountriesAsync().LogExceptions("Get Countries failed", logger),
                 siteTypesRepository.GetSiteTypesAsync().LogExceptions("Get Site Types failed", logger),
                 linesOfBusinessRepository.GetLinesOfBusinessAsync().LogExceptions("Get Lines Of Business failed", logger),
-                UpdatedModifiedVisitsAndRefreshAsync().LogExceptions("Update Submitted Visits failed", logger)
+                UpdateModifiedVisitsAndRefreshAsync().LogExceptions("Update Submitted Visits failed", logger)
             };
 
             var maxTasks = tasks.Count;
@@ -150,15 +150,15 @@ namespace LeadershipOIApp.ViewModels
                 // update work progress
                 WorkProgress = (++taskFinished) / maxTasks;
             }
-            logger.Log($"VisitsListPageViewModel.LoadReferenceDataAndUpdatedModifiedVisitsAsync finished");
+            logger.Log($"VisitsListPageViewModel.LoadReferenceDataAndUpdateModifiedVisitsAsync finished");
         }
 
-        private Task UpdatedModifiedVisitsAndRefreshAsync()
+        private Task UpdateModifiedVisitsAndRefreshAsync()
         {
             return visitsRepository.UpdateSubmittedVisits().ContinueWith((t) =>
             {
                 t.LogExceptions("Update Submitted Visits failed", logger);
-                return RefreshVisits("UpdatedModifiedVisitsAndRefreshAsync:AfterUpdateSubmitted").LogExceptions("Refresh Visits after Updating Modified failed", logger);
+                return RefreshVisits("UpdateModifiedVisitsAndRefreshAsync:AfterUpdateSubmitted").LogExceptions("Refresh Visits after Updating Modified failed", logger);
             }).Unwrap();
         }
     }

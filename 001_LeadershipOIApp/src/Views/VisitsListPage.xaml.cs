@@ -74,7 +74,7 @@ namespace LeadershipOIApp.Views
             Logger.Log(CATEGORY, SUB_CATEGORY, "Add");
         }
 
-        private void OnInfoIcontapped(object sender, EventArgs e)
+        private void OnInfoIconTapped(object sender, EventArgs e)
         {
             Navigate<TipsPage>(null);
             Logger.Log(CATEGORY, SUB_CATEGORY, "Tips");

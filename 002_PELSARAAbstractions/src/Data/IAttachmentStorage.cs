@@ -19,7 +19,7 @@ namespace PELSARA.Abstractions.Data
         /// <summary>
         /// Reads an image from storage and resize it
         /// </summary>
-        Stream ReadImage(long attachmentId, long witdth, long height);
+        Stream ReadImage(long attachmentId, long width, long height);
 
         /// <summary>
         /// Create new storage entry

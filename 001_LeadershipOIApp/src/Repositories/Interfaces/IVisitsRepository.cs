@@ -20,7 +20,7 @@ namespace LeadershipOIApp.Repositories.Interfaces
         
         bool SavingLocalVisitsInProgress { get; }
         
-        event EventHandler VisistSaved;
+        event EventHandler VisitSaved;
         
         void DeleteLocalVisit(VisitModel visit);
 

@@ -2,7 +2,7 @@ namespace LeadershipOIApp.Services.Interfaces
 {
 	public interface IThumbnailService
 	{
-		byte[] GenerateThubmnail(byte[] image, int width, int height, int quality);
+		byte[] GenerateThumbnail(byte[] image, int width, int height, int quality);
 		byte[] GeneratePictureWithOrientation(byte[] image);
 	}
 }
