@@ -247,10 +247,10 @@ namespace LeadershipOIApp
         {
             try
             {
-                var isConnected = Helpers.NetworkAvailabilityHelpers.IsConnected();
+                var connectionResult = Helpers.NetworkAvailabilityHelpers.IsConnected();
                 // Without a connection the check is skipped, so an outdated app still opens
                 // offline.
-                if (isConnected == ConnectionStatusEnum.OK)
+                if (connectionResult == ConnectionStatusEnum.OK)
                 {
                     var settingsRequest = Container.Resolve<WebServices.Requests.Interfaces.ISettingsRequest>();
                     var minAppVersion = await settingsRequest.GetAppMinVersionAsync();

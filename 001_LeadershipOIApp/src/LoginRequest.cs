@@ -57,8 +57,8 @@ namespace LeadershipOIApp
                 Request.Headers.Add("Authorization", "Bearer " + token);
                 Request.Headers["Accept-Language"] = localizationService.ApplicationCulture.TwoLetterISOLanguageName;
                 Request.Headers["app_version"] = GlobalAppVariables.AppVersion;
-                var sOsType = GlobalAppVariables.OsType + "_" + GlobalAppVariables.SystemName + "_" + GlobalAppVariables.SystemVersion + "_" + GlobalAppVariables.UniqueIdentifier + "_" + GlobalAppVariables.ModelType;
-                Request.Headers["os_type"] = EmailsHelper.RemoveSpecialCharacters(sOsType);
+                var osParams = GlobalAppVariables.OsType + "_" + GlobalAppVariables.SystemName + "_" + GlobalAppVariables.SystemVersion + "_" + GlobalAppVariables.UniqueIdentifier + "_" + GlobalAppVariables.ModelType;
+                Request.Headers["os_type"] = EmailsHelper.RemoveSpecialCharacters(osParams);
                 Request.Method = method.ToString();
                 Request.ContentLength = 0;
                 logger.Log("[LoginRequest] Created", new System.Collections.Generic.Dictionary<string, string>{
@@ -77,18 +77,18 @@ namespace LeadershipOIApp
         protected async Task<T> SendRequestAsync<T>() where T : PelsaraModel, new()
         {
             T model = default(T);
-            ConnectionStatusEnum cse = NetworkAvailabilityHelpers.IsConnected();
-            if (cse == ConnectionStatusEnum.NO_INTERNET)
+            ConnectionStatusEnum connectionResult = NetworkAvailabilityHelpers.IsConnected();
+            if (connectionResult == ConnectionStatusEnum.NO_INTERNET)
             {
                 logger.Log("[LoginRequest] No internet connection found: unable to send the request");
                 model = PelsaraModel.GetErrorModel<T>("-1007", "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
             }
-            else if (cse == ConnectionStatusEnum.NO_WIFI)
+            else if (connectionResult == ConnectionStatusEnum.NO_WIFI)
             {
                 logger.Log("[LoginRequest] No wifi connection found with settings restriction: unable to send the request");
                 model = PelsaraModel.GetErrorModel<T>("-1008", "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
             }
-            else if (cse == ConnectionStatusEnum.OK && Request != null)
+            else if (connectionResult == ConnectionStatusEnum.OK && Request != null)
             {
                 var authorizationIssue = false;
                 var conflictIssue      = false;

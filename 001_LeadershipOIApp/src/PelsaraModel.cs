@@ -18,23 +18,23 @@ namespace LeadershipOIApp
         {
             get
             {
-                var isStatusErrorModelValid = true;
                 var isStatusJsonValid = true;
+                var isStatusErrorModelValid = true;
                 /**
                   Check if the webservice returns an empty status object.
                  */
                 if(Status != null) {
                     if(Status.error_code != null) {
-                        isStatusErrorModelValid = Status.error_code.Equals("0")||Status.error_code.Equals("-8");
+                        isStatusJsonValid = Status.error_code.Equals("0")||Status.error_code.Equals("-8");
                     }
                 }
                 /**
                   Check if the app has an error instantiated
                  */
                 if (Error != null) {
-                    isStatusJsonValid = (Error.ErrorCode == null || Error.ErrorCode.Equals("0"));
+                    isStatusErrorModelValid = (Error.ErrorCode == null || Error.ErrorCode.Equals("0"));
                 }
-                return isStatusErrorModelValid && isStatusJsonValid;
+                return isStatusJsonValid && isStatusErrorModelValid;
             }
         }
 

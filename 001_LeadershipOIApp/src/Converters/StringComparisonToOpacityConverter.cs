@@ -9,9 +9,9 @@ namespace LeadershipOIApp.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var string1 = (string)value;
-            var string2 = (string)parameter;
-            return string1 != string2 ? 1 : 0.5D;
+            var orig = (string)value;
+            var comparison = (string)parameter;
+            return orig != comparison ? 1 : 0.5D;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -37,9 +37,9 @@ namespace LeadershipOIApp.Core
                     if (stackPage == page)
                         foundPage = true;
                 }
-                var navDialog = ((NavigationPage)App.CurrentMasterPage.Detail);
+                var navigationPage = (NavigationPage)App.CurrentMasterPage.Detail;
                 for(var i = 0; i < pagesAfter; ++i)
-                    await navDialog.PopAsync();
+                    await navigationPage.PopAsync();
             }
             else
                 await ((NavigationPage)App.CurrentMasterPage.Detail).PushAsync(pages[typeof(T)], true);

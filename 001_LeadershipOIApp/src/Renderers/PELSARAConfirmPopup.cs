@@ -108,7 +108,7 @@ namespace LeadershipOIApp.Renderers
             };
             popupTitle.Text = popupTitle.Text.ToUpper();
 
-            Label popupProject = new Label()
+            Label requestRemovalLabel = new Label()
             {
                 Text = "RequestRemoval".ProvideValue(),
                 FontSize = 14,
@@ -137,11 +137,11 @@ namespace LeadershipOIApp.Renderers
 
             if (!deleteFromServer)
             {
-                popupProject.TextColor = Color.Gray;
+                requestRemovalLabel.TextColor = Color.Gray;
                 checkBox.Source = "checkboxDisabled";
                 checkBoxStack.IsEnabled = false;
             }
-            checkBoxStack.GestureRecognizers.Add(new TapGestureRecognizer((arg1, arg2) => HandleAction(arg1, arg2)));
+            checkBoxStack.GestureRecognizers.Add(new TapGestureRecognizer((view, parameter) => OnCheckBoxTapped(view, parameter)));
             StackLayout card = new StackLayout()
             {
                 Orientation = StackOrientation.Vertical,
@@ -164,7 +164,7 @@ namespace LeadershipOIApp.Renderers
             cardBody.Children.Add(button);
             cardBody.Children.Add(btnOk);
             checkBoxStack.Children.Add(checkBox);
-            checkBoxStack.Children.Add(popupProject);
+            checkBoxStack.Children.Add(requestRemovalLabel);
             card.Children.Add(checkBoxStack);
             card.Children.Add(cardBody);
 
@@ -434,7 +434,7 @@ namespace LeadershipOIApp.Renderers
             }
         }
 
-        void HandleAction(View arg1, object arg2)
+        void OnCheckBoxTapped(View view, object parameter)
         {
             if (isChecked)
             {

@@ -81,13 +81,13 @@ namespace LeadershipOIApp.Renderers
             input.Keyboard = Keyboard.Email;
 
 
-            var title2 = new PELSARALabel { Text = title, FontSize = 16, FontFamily = "RobotoCondensed-Bold.ttf", TextColor = Color.FromHex("#383838") };
-            title2.Margin = new Thickness(2);
-            title2.FontAttributes = FontAttributes.Bold;
-            title2.HorizontalOptions = LayoutOptions.Start;
-            title2.VerticalOptions = LayoutOptions.Start;
+            var titleLabel = new PELSARALabel { Text = title, FontSize = 16, FontFamily = "RobotoCondensed-Bold.ttf", TextColor = Color.FromHex("#383838") };
+            titleLabel.Margin = new Thickness(2);
+            titleLabel.FontAttributes = FontAttributes.Bold;
+            titleLabel.HorizontalOptions = LayoutOptions.Start;
+            titleLabel.VerticalOptions = LayoutOptions.Start;
 
-            title2.Text = title2.Text.ToUpper();
+            titleLabel.Text = titleLabel.Text.ToUpper();
 
             var messageLabel = new PELSARALabel { Text = message, FontSize = 14, LineBreakMode = LineBreakMode.WordWrap, TextColor = Color.FromHex("#383838") };
 
@@ -97,7 +97,7 @@ namespace LeadershipOIApp.Renderers
             stackPopup.Margin = new Thickness(20, 20, 20, 130);
             stackPopup.VerticalOptions = LayoutOptions.CenterAndExpand;
             stackPopup.HorizontalOptions = LayoutOptions.FillAndExpand;
-            stackPopup.Children.Add(title2);
+            stackPopup.Children.Add(titleLabel);
             stackPopup.Children.Add(messageLabel);
             var stackInput = new StackLayout { Orientation = StackOrientation.Horizontal };
             stackInput.BackgroundColor = Color.FromHex("b9b9b9");

@@ -10,7 +10,7 @@ namespace LeadershipOIApp.Renderers
     {
         public delegate void OnSlideCompleteDelegate();
 
-        double x = 0;
+        double panStartX = 0;
         Button thumb;
         StackLayout thumbWithText;
         StackLayout thumbWithShadow;
@@ -71,7 +71,7 @@ namespace LeadershipOIApp.Renderers
                 Spacing = 0,
                 WidthRequest = 70
             };
-            Image capture = new Image
+            Image thumbImage = new Image
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -79,7 +79,7 @@ namespace LeadershipOIApp.Renderers
                 Source = "publishThumb"
             };
 
-            stackShadow.Children.Add(capture);
+            stackShadow.Children.Add(thumbImage);
 
             BoxView boxShadow = new BoxView()
             {
@@ -147,28 +147,28 @@ namespace LeadershipOIApp.Renderers
             this.Content = content;
         }
 
-        // / <summary>
-        // / The InitializeLayout.
-        // / </summary>
+        /// <summary>
+        /// The InitializeLayout.
+        /// </summary>
         public async void InitializeLayout()
         {
             await thumbWithShadow.TranslateTo(0, 0, 250);
             await labelVisitCompleted.TranslateTo(-thumbWithShadow.Width, 0, 250);
-            x = 0;
+            panStartX = 0;
         }
 
-        // / <summary>
-        // / The BoxPanned.
-        // / </summary>
-        // / <param name="sender">The sender<see cref="object"/>.</param>
-        // / <param name="e">The e<see cref="Xamarin.Forms.PanUpdatedEventArgs"/>.</param>
+        /// <summary>
+        /// The BoxPanned.
+        /// </summary>
+        /// <param name="sender">The sender<see cref="object"/>.</param>
+        /// <param name="e">The e<see cref="Xamarin.Forms.PanUpdatedEventArgs"/>.</param>
         async void BoxPanned(object sender, Xamarin.Forms.PanUpdatedEventArgs e)
         {
             if (e.StatusType == GestureStatus.Completed || e.StatusType == GestureStatus.Canceled)
             {
-                x = thumbWithShadow.TranslationX;
+                panStartX = thumbWithShadow.TranslationX;
 
-                if ((x + e.TotalX) + thumbWithShadow.Width >= this.Width - 40)
+                if ((panStartX + e.TotalX) + thumbWithShadow.Width >= this.Width - 40)
                 {
                     if (OnSlideComplete != null)
                     {
@@ -179,17 +179,17 @@ namespace LeadershipOIApp.Renderers
                 {
                     await thumbWithShadow.TranslateTo(0, 0, 250);
                     await labelVisitCompleted.TranslateTo(-thumbWithShadow.Width, 0, 250);
-                    x = 0;
+                    panStartX = 0;
                 }
             }
             else
             {
-                if (x + e.TotalX > 0 && x + e.TotalX + thumbWithShadow.Width < this.Width)
+                if (panStartX + e.TotalX > 0 && panStartX + e.TotalX + thumbWithShadow.Width < this.Width)
                 {
-                    thumbWithShadow.TranslationX = x + e.TotalX;
+                    thumbWithShadow.TranslationX = panStartX + e.TotalX;
                     labelVisitCompleted.TranslationX = thumbWithShadow.TranslationX - thumbWithShadow.Width;
                 }
-                else if (x + e.TotalX + thumbWithShadow.Width >= this.Width && e.StatusType == GestureStatus.Running)
+                else if (panStartX + e.TotalX + thumbWithShadow.Width >= this.Width && e.StatusType == GestureStatus.Running)
                 {
                     thumbWithShadow.TranslationX = this.Width - thumbWithShadow.Width;
                     labelVisitCompleted.TranslationX = thumbWithShadow.TranslationX - thumbWithShadow.Width;

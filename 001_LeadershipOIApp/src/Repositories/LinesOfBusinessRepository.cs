@@ -35,8 +35,8 @@ namespace LeadershipOIApp.Repositories
 
         public async Task<LineOfBusinessModel> GetLineOfBusinessByIdAsync(string id)
         {
-            var lineOfBusiness = await GetLinesOfBusinessAsync();
-            return lineOfBusiness?.Where(l => l.Code == id).FirstOrDefault();
+            var linesOfBusinessList = await GetLinesOfBusinessAsync();
+            return linesOfBusinessList?.Where(l => l.Code == id).FirstOrDefault();
         }
 
         public async Task<List<LineOfBusinessModel>> GetLinesOfBusinessAsyncCore()

@@ -29,31 +29,31 @@ namespace LeadershipOIApp.Repositories
                     EntityVersion localEntity = db.EntityVersions.FirstOrDefault(e => e.Name == "RegionModel");
                     regions = db.Regions.AsNoTracking().ToList();
 
-                    RegionsModel regionModel = await regionsRequest.StartRequestAsync(localEntity?.Version);
+                    RegionsModel serverModel = await regionsRequest.StartRequestAsync(localEntity?.Version);
 
-                    if (regionModel.Version != null)
+                    if (serverModel.Version != null)
                     {
-                        if (regionModel.Version != localEntity?.Version)
+                        if (serverModel.Version != localEntity?.Version)
                         {
                             if (localEntity == null)
                             {
                                 var entityVersion = new EntityVersion()
                                 {
                                     Name = "RegionModel",
-                                    Version = regionModel.Version
+                                    Version = serverModel.Version
                                 };
                                 db.Add(entityVersion);
                             }
                             else
                             {
-                                localEntity.Version = regionModel.Version;
+                                localEntity.Version = serverModel.Version;
                                 db.RemoveRange(regions);
                                 db.SaveChanges();
                             }
                             
-                            db.AddRange(regionModel.Regions);
+                            db.AddRange(serverModel.Regions);
 
-                            regions = regionModel.Regions;
+                            regions = serverModel.Regions;
                             db.SaveChanges();
                         }
                     }

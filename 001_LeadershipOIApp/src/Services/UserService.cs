@@ -151,8 +151,8 @@ namespace LeadershipOIApp.Services
 
         private bool TokenExpired()
         {
-            var ad_exp_toUniversal = azureAdAuthenticationService.ExpiresOn.ToUniversalTime();
-            if (DateTimeOffset.Compare(DateTimeOffset.UtcNow, ad_exp_toUniversal) < 0)
+            var expiresOnUtc = azureAdAuthenticationService.ExpiresOn.ToUniversalTime();
+            if (DateTimeOffset.Compare(DateTimeOffset.UtcNow, expiresOnUtc) < 0)
             {
                 return false;
             }

@@ -163,9 +163,9 @@ namespace LeadershipOIApp.ViewModels
                 //Get all the visitcountries
                 if (!string.IsNullOrEmpty(profile.CountryVisitIds))
                 {
-                    foreach (var cv in profile.CountryVisitIds.Split(','))
+                    foreach (var countryId in profile.CountryVisitIds.Split(','))
                     {
-                        var country = await this.countriesRepository.GetCountryByIdAsync(cv);
+                        var country = await this.countriesRepository.GetCountryByIdAsync(countryId);
                         if (country != null)
                         {
                             visitcountries.Add(country);
@@ -184,14 +184,14 @@ namespace LeadershipOIApp.ViewModels
                 this.countries.Clear();
 
                 //Set order on gui
-                foreach (var country0 in localCountries.OrderBy(c => c.Description))
+                foreach (var country in localCountries.OrderBy(c => c.Description))
                 {
-                    this.countries.Add(country0);
+                    this.countries.Add(country);
 
-                    if (visitcountries.Contains(country0))
+                    if (visitcountries.Contains(country))
                     {
-                        var current = this.countries.IndexOf(country0);
-                        var index = visitcountries.IndexOf(country0);
+                        var current = this.countries.IndexOf(country);
+                        var index = visitcountries.IndexOf(country);
                         this.countries.Move(current, index);
                     }
                 }

@@ -133,10 +133,10 @@ namespace LeadershipOIApp.ViewModels
         {
             if (this.IsEditing)
             {
-                var newPictures = this.Pictures.Where(p => !p.IsSelected).ToList();
+                var remainingPictures = this.Pictures.Where(p => !p.IsSelected).ToList();
                 var selectedPictures = this.Pictures.Where(p => p.IsSelected).ToList();
                 this.Pictures.Clear();
-                foreach (PictureViewModel remainingPicture in newPictures)
+                foreach (PictureViewModel remainingPicture in remainingPictures)
                 {
                     this.Pictures.Add(remainingPicture);
                 }

@@ -110,18 +110,18 @@ namespace LeadershipOIApp.ViewModels
 
         private void LoadProfile()
         {
-            var loginModel = userService.GetProfileModel();
-            var profilevm = new ProfileViewModel(loginModel, userService, localizationService);
-            profilevm.Country = Countries.FirstOrDefault(c => c.ISO2 == loginModel.CountryRegistrationId);
-            profilevm.Lob = LinesOfBusiness.FirstOrDefault(l => l.Code == loginModel.LineOfBusinessId);
-            profilevm.Region = Regions.FirstOrDefault(r => r.RegionId == loginModel.RegionId);
+            var profileModel = userService.GetProfileModel();
+            var profilevm = new ProfileViewModel(profileModel, userService, localizationService);
+            profilevm.Country = Countries.FirstOrDefault(c => c.ISO2 == profileModel.CountryRegistrationId);
+            profilevm.Lob = LinesOfBusiness.FirstOrDefault(l => l.Code == profileModel.LineOfBusinessId);
+            profilevm.Region = Regions.FirstOrDefault(r => r.RegionId == profileModel.RegionId);
 
-            SetInitialLanguage(loginModel, profilevm);
+            SetInitialLanguage(profileModel, profilevm);
 
             var visitCountries = new List<CountryModel>();
-            if (!string.IsNullOrWhiteSpace(loginModel.CountryVisitIds))
+            if (!string.IsNullOrWhiteSpace(profileModel.CountryVisitIds))
             {
-                var operationalCountries = loginModel.CountryVisitIds.Split(',');
+                var operationalCountries = profileModel.CountryVisitIds.Split(',');
                 foreach (var countryId in operationalCountries)
                 {
                     var currentItem = Countries.FirstOrDefault(c => c.ISO2 == countryId);
@@ -133,30 +133,30 @@ namespace LeadershipOIApp.ViewModels
             Profile = profilevm;
         }
 
-        private void SetInitialLanguage(ProfileModel loginModel, ProfileViewModel profilevm)
+        private void SetInitialLanguage(ProfileModel profileModel, ProfileViewModel profilevm)
         {
-            if (!loginModel.IsFilled && Profile == null)
+            if (!profileModel.IsFilled && Profile == null)
             {
                 var autoDetectLocale = localizationService.DeviceCulture.TwoLetterISOLanguageName;
                 var supportsAutoDetectLocale = Languages.Any(l => l.Locale == autoDetectLocale);
                 if (supportsAutoDetectLocale)
-                    loginModel.PreferredLocale = autoDetectLocale;
+                    profileModel.PreferredLocale = autoDetectLocale;
                 else
-                    loginModel.PreferredLocale = "en";
+                    profileModel.PreferredLocale = "en";
             }
 
             profilevm.Language = null;
-            profilevm.Language = Languages.FirstOrDefault(r => r.Locale == loginModel.PreferredLocale);
+            profilevm.Language = Languages.FirstOrDefault(r => r.Locale == profileModel.PreferredLocale);
         }
 
-        internal void SaveProfileAsync()
+        internal void SaveProfile()
         {
             profileRepository.SaveProfile(Profile.Data);
         }
 
         private void OnDataPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            SaveProfileAsync();
+            SaveProfile();
         }
     }
 }

@@ -261,10 +261,10 @@ namespace LeadershipOIApp.ViewModels
             {
                 if (available != null)
                 {
-                    var a = available.Where(a => a.Id == aoi.Id).FirstOrDefault();
-                    aoi.Keywords = a?.Keywords;
-                    aoi.Icon = a?.Icon;
-                    aoi.Label = a?.Label;
+                    var availableAoi = available.Where(a => a.Id == aoi.Id).FirstOrDefault();
+                    aoi.Keywords = availableAoi?.Keywords;
+                    aoi.Icon = availableAoi?.Icon;
+                    aoi.Label = availableAoi?.Label;
                 }
                 selected.Add(new AreaOfInterestViewModel(aoi));
             }
@@ -278,10 +278,10 @@ namespace LeadershipOIApp.ViewModels
 
                 foreach (var aoi in selected)
                 {
-                    var a = selectedSiteType.AreasOfInterest.FirstOrDefault(a => aoi.AreaOfInterest.Id == a.Id);
-                    if (a != null && !aoi.AreaOfInterest.IsDirty)
+                    var siteTypeAoi = selectedSiteType.AreasOfInterest.FirstOrDefault(a => aoi.AreaOfInterest.Id == a.Id);
+                    if (siteTypeAoi != null && !aoi.AreaOfInterest.IsDirty)
                     {
-                        aoi.AreaOfInterest.Activate = a.Activate;
+                        aoi.AreaOfInterest.Activate = siteTypeAoi.Activate;
                     }
                 }
 

@@ -99,7 +99,7 @@ namespace LeadershipOIApp.Views
 
         }
 
-        void Handle_Tapped(object sender, System.EventArgs e)
+        void OnRatingTapped(object sender, System.EventArgs e)
         {
             Notes.Focus();
         }

@@ -40,7 +40,7 @@ namespace LeadershipOIApp.Views
         {
             ViewModel.PropertyChanged += OnViewModelPropertyChanged;
 
-            MessagingCenter.Subscribe<PELSARAConfirmPopup, bool>(this, "DeleteFromPELSARA", async (arg1, deleteOnServer) =>
+            MessagingCenter.Subscribe<PELSARAConfirmPopup, bool>(this, "DeleteFromPELSARA", async (confirmPopup, deleteOnServer) =>
             {
                 Logger.Log(CATEGORY, SUB_CATEGORY_ACTION, "DeleteFromPELSARA");
 
@@ -48,7 +48,7 @@ namespace LeadershipOIApp.Views
                 await GoBackAsync();
             });
 
-            MessagingCenter.Subscribe<PELSARAInputPopup, string>(this, "ShareEmail", async (o, email) =>
+            MessagingCenter.Subscribe<PELSARAInputPopup, string>(this, "ShareEmail", async (inputPopup, email) =>
             {
                 bool emailOk = !String.IsNullOrEmpty(email);
                 if (emailOk)
@@ -140,7 +140,7 @@ namespace LeadershipOIApp.Views
                     PageStack.Children.Add(view);
                 }
 
-                var aoiCount = 1;
+                var childIndex = 1;
                 foreach (AreaOfInterestViewModel aoi in this.ViewModel.Aois)
                 {
                     AreaOfInterestView view = new AreaOfInterestView()
@@ -148,8 +148,8 @@ namespace LeadershipOIApp.Views
                         BindingContext = aoi
                     };
 
-                    PageStack.Children[aoiCount] = view;
-                    aoiCount++;
+                    PageStack.Children[childIndex] = view;
+                    childIndex++;
                 }
             }
         }
@@ -216,9 +216,9 @@ namespace LeadershipOIApp.Views
 
             if (this.ViewModel != null)
             {
-                int? visitMonth = this.ViewModel.Visit.Data.PublishDate?.Month;
-                int? visitYear = this.ViewModel.Visit.Data.PublishDate?.Year;
-                if (visitMonth != null && (visitMonth < DateTime.UtcNow.Month || visitYear != DateTime.UtcNow.Year))
+                int? publishMonth = this.ViewModel.Visit.Data.PublishDate?.Month;
+                int? publishYear = this.ViewModel.Visit.Data.PublishDate?.Year;
+                if (publishMonth != null && (publishMonth < DateTime.UtcNow.Month || publishYear != DateTime.UtcNow.Year))
                 {
                     shouldDeleteOnServer = false;
                 }

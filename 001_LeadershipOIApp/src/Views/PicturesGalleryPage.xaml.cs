@@ -64,16 +64,16 @@ namespace LeadershipOIApp.Views
         private void ToggleFab()
         {
             PicturesGrid.ReloadData();
-            var onColor = isFabOpen ? (Color)Resources["FabOnColor"] : (Color)Resources["FabOffColor"];
-            var offColor = !isFabOpen ? (Color)Resources["FabOnColor"] : (Color)Resources["FabOffColor"];
+            var fromColor = isFabOpen ? (Color)Resources["FabOnColor"] : (Color)Resources["FabOffColor"];
+            var toColor = !isFabOpen ? (Color)Resources["FabOnColor"] : (Color)Resources["FabOffColor"];
             var angle = isFabOpen ? 0 : 45;
-            var rightMove = isFabOpen ? 0 : -150;
-            var topMove = isFabOpen ? 0 : -75;
+            var takePictureY = isFabOpen ? 0 : -150;
+            var pickPictureY = isFabOpen ? 0 : -75;
 
-            fabCircle.ColorTo(onColor, offColor, c => fabCircle.BackgroundColor = c, 250, Easing.CubicOut);
+            fabCircle.ColorTo(fromColor, toColor, c => fabCircle.BackgroundColor = c, 250, Easing.CubicOut);
             fabPicto.RotateTo(angle, 250, Easing.CubicOut);
-            takePicture.TranslateTo(0, rightMove, 250, Easing.CubicOut);
-            pickPicture.TranslateTo(0, topMove, 250, Easing.CubicOut);
+            takePicture.TranslateTo(0, takePictureY, 250, Easing.CubicOut);
+            pickPicture.TranslateTo(0, pickPictureY, 250, Easing.CubicOut);
             isFabOpen = !isFabOpen;
         }
 

@@ -41,7 +41,7 @@ namespace LeadershipOIApp.Views
             if (ViewModel.Profile.Data.IsFilled)
             {
                 ViewModel.IsBusy = true;
-                ViewModel.SaveProfileAsync();
+                ViewModel.SaveProfile();
                 var result = await ViewModel.UpdateProfileAsync();
                 ViewModel.IsBusy = false;
 
@@ -136,7 +136,7 @@ namespace LeadershipOIApp.Views
             Logger.Log(ANALYTICS_CATEGORY, dict);
         }
 
-        void Handle_Tapped(object sender, EventArgs e)
+        void OnSaveTapped(object sender, EventArgs e)
         {
             this.SaveProfileAsync();
         }

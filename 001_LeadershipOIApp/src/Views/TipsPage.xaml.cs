@@ -18,11 +18,11 @@ namespace LeadershipOIApp.Views
             // Any logging failure is swallowed, so a swipe never throws.
             try
             {
-                ILogger Logger = App.Container.Resolve<ILogger>();
+                ILogger logger = App.Container.Resolve<ILogger>();
                 // Relies on each XAML page being ScrollView > StackLayout with the heading Label
                 // first; any other layout logs null.
-                string CurrentPageTitle = (((sender as TipsPage)?.CurrentPage?.Content as ScrollView)?.Content as StackLayout)?.Children[0] is Label ? ((((sender as TipsPage)?.CurrentPage?.Content as ScrollView)?.Content as StackLayout)?.Children[0] as Label).Text : null;
-                Logger.Log("Tips", "Title", CurrentPageTitle);
+                string currentPageTitle = (((sender as TipsPage)?.CurrentPage?.Content as ScrollView)?.Content as StackLayout)?.Children[0] is Label ? ((((sender as TipsPage)?.CurrentPage?.Content as ScrollView)?.Content as StackLayout)?.Children[0] as Label).Text : null;
+                logger.Log("Tips", "Title", currentPageTitle);
             }
             catch (Exception) { }
         }

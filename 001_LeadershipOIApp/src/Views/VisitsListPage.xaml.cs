@@ -36,8 +36,8 @@ namespace LeadershipOIApp.Views
             base.OnAppearing();
             if (visitsRepository.AnomaliesDetected)
             {
-                var popupAnomalie = new PELSARAConfirmPopup(LocalizedExtension.ProvideValue("Warning"), LocalizedExtension.ProvideValue("DuplicateVisit"), LocalizedExtension.ProvideValue("OKButton"), string.Empty);
-                this.DisplayPopup(popupAnomalie);
+                var anomalyPopup = new PELSARAConfirmPopup(LocalizedExtension.ProvideValue("Warning"), LocalizedExtension.ProvideValue("DuplicateVisit"), LocalizedExtension.ProvideValue("OKButton"), string.Empty);
+                this.DisplayPopup(anomalyPopup);
             }
         }
         private void OnSizeChanged(object sender, EventArgs e)
