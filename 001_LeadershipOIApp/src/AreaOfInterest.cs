@@ -50,7 +50,7 @@ namespace LeadershipOIApp
         {
             get
             {
-                return activate; ;
+                return activate;
             }
             set
             {
@@ -58,7 +58,7 @@ namespace LeadershipOIApp
             }
         }
 
-        public System.String LabelAreaOfInterest
+        public string LabelAreaOfInterest
         {
             get
             {

@@ -39,7 +39,7 @@ namespace LeadershipOIApp
                 throw new ArgumentNullException(nameof(uri));
             }
 
-            Request = (HttpWebRequest)WebRequest.CreateHttp(new Uri(uri));
+            Request = WebRequest.CreateHttp(new Uri(uri));
 
             Request.Method = method.ToString();
 
@@ -95,7 +95,7 @@ namespace LeadershipOIApp
                 if (isSuccess && (Request != null && httpBodyStr.Length > 0))
                 {
                     Byte[] data = Encoding.UTF8.GetBytes(httpBodyStr);
-                    Request.ContentLength = (long)data.Length;
+                    Request.ContentLength = data.Length;
                     Request.AllowWriteStreamBuffering = true;
 
                     Stream httpBodyStream = Stream.Null;
@@ -111,9 +111,8 @@ namespace LeadershipOIApp
 
                     if (httpBodyStream != null && !httpBodyStream.Equals(Stream.Null))
                     {
-                        UTF8Encoding UTF8 = new UTF8Encoding();
                         //Write the providing data to body request
-                        httpBodyStream.Write(UTF8.GetBytes(httpBodyStr), 0, data.Length);
+                        httpBodyStream.Write(data, 0, data.Length);
                         httpBodyStream.Flush();
                         httpBodyStream.Close();
 
@@ -145,7 +144,7 @@ namespace LeadershipOIApp
             }
             else
             {
-                return new Tuple<bool, T>(false, (T)null);
+                return new Tuple<bool, T>(false, null);
             }
         }
 

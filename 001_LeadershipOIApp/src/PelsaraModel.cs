@@ -43,7 +43,6 @@ namespace LeadershipOIApp
             T model = null;
             
             var errorCodeS = errorCode ?? string.Empty;
-            var errorTitleS = errorTitle ?? string.Empty;
             var errorMessageS = errorMessage ?? string.Empty;
             
             if (errorCodeS.Length > 0 && errorMessageS.Length > 0) {

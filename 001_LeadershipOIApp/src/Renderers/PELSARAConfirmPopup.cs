@@ -410,7 +410,7 @@ namespace LeadershipOIApp.Renderers
 
         void BtnClicked(object sender, EventArgs e)
         {
-            if (sender as PELSARAButton == btnOk)
+            if (sender == btnOk)
             {
                 IsCanceled = false;
                 if (isDeletable)

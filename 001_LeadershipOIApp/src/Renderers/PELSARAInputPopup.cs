@@ -132,7 +132,7 @@ namespace LeadershipOIApp.Renderers
 
         void BtnClicked(object sender, EventArgs e)
         {
-            if ((sender as PELSARAButton) == btnOk)
+            if (sender == btnOk)
             {
                 IsCanceled = false;
                 MessagingCenter.Send(this, "ShareEmail", input.Text);

@@ -38,7 +38,7 @@ namespace LeadershipOIApp.Services
                 MediaFile file = null;
                 try
                 {
-                    file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { Name = $"{pictureIdentifier.ToString()}.jpg", CompressionQuality = 70, PhotoSize = PhotoSize.Medium });
+                    file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions { Name = $"{pictureIdentifier}.jpg", CompressionQuality = 70, PhotoSize = PhotoSize.Medium });
                 }
                 catch (MediaPermissionException)
                 {

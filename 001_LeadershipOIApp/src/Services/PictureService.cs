@@ -70,7 +70,6 @@ namespace LeadershipOIApp.Services
 
                 if (!File.Exists(path))
                 {
-                    this.thumbnailService.GeneratePictureWithOrientation(content);
                     content = this.thumbnailService.GeneratePictureWithOrientation(content);
                     await File.WriteAllBytesAsync(path, content);
                 }

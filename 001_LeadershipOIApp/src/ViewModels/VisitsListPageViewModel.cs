@@ -83,7 +83,7 @@ namespace LeadershipOIApp.ViewModels
 
         private async Task RefreshVisits(string caller)
         {
-            logger.Log($"VisitsListPageViewModel.RefreshVisits started. Caller: {caller}"); ;
+            logger.Log($"VisitsListPageViewModel.RefreshVisits started. Caller: {caller}");
             var visits = await visitsRepository.GetVisitsAsync();
             var visitsCollections = new ObservableCollection<ObservableCollection<VisitViewModel>>();
             visitsCollections.Add(new ObservableCollection<VisitViewModel>());
@@ -100,7 +100,7 @@ namespace LeadershipOIApp.ViewModels
 
         private async Task ShowLocalVisits(string caller)
         {
-            logger.Log($"VisitsListPageViewModel.ShowLocalVisits started. Caller: {caller}"); ;
+            logger.Log($"VisitsListPageViewModel.ShowLocalVisits started. Caller: {caller}");
             var visits = visitsRepository.GetLocalVisits();
             var visitsCollections = new ObservableCollection<ObservableCollection<VisitViewModel>>();
             visitsCollections.Add(new ObservableCollection<VisitViewModel>());

@@ -95,9 +95,7 @@ namespace LeadershipOIApp.Views
                     if (emailSuccessfullySent)
                     {
                         var popupConfirm = new PELSARAConfirmPopup("", LocalizedExtension.ProvideValue("VisitReportEmailed"), LocalizedExtension.ProvideValue("OKButton"), "", false, false);
-                        bool result = await this.DisplayPopup(popupConfirm);
-
-                        if(result)
+                        if (await this.DisplayPopup(popupConfirm))
                         {
                             popupConfirm.Close();
                         }

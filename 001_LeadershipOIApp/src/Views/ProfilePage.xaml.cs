@@ -24,7 +24,7 @@ namespace LeadershipOIApp.Views
 
         async void SaveProfileAsync()
         {
-            if (this?.ViewModel?.Profile?.Data == null)
+            if (ViewModel?.Profile?.Data == null)
                 return;
 
             ViewModel.Profile.Data.ManagerEmail = ViewModel.Profile.Data.ManagerEmail?.Trim();

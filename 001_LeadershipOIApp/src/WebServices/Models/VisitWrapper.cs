@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Visit = LeadershipOIApp.WebServices.Models;
 
 namespace LeadershipOIApp.WebServices.Models
 {
@@ -9,16 +8,16 @@ namespace LeadershipOIApp.WebServices.Models
         public int RemoteId { get; set; }
         public string Owner { get; set; }
         public bool IsDirty { get; set; }
-        public Visit.VisitStatus Status { get; set; }
+        public VisitStatus Status { get; set; }
 
         public string JsonContent { get; set; }
 
-        public Visit.VisitModel GetVisit()
+        public VisitModel GetVisit()
         {
-            return JsonConvert.DeserializeObject<Visit.VisitModel>(JsonContent);
+            return JsonConvert.DeserializeObject<VisitModel>(JsonContent);
         }
 
-        public static VisitWrapper FromVisitModel(Visit.VisitModel visit)
+        public static VisitWrapper FromVisitModel(VisitModel visit)
         {
             return new VisitWrapper()
             {

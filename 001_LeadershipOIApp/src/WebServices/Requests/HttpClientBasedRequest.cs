@@ -23,15 +23,7 @@ namespace LeadershipOIApp.WebServices.Requests
             this.userService = userService;
             this.logger = logger;
 
-            HttpClientHandler clientHandler = null;
-            if (clientHandler != null)
-            {
-                client = new HttpClient(clientHandler);
-            }
-            else
-            {
-                client = new HttpClient();
-            }
+            client = new HttpClient();
 
             string osParams = GlobalAppVariables.OsType + "_" + GlobalAppVariables.SystemName + "_" + GlobalAppVariables.SystemVersion + "_" + GlobalAppVariables.UniqueIdentifier + "_" + GlobalAppVariables.ModelType;
 
