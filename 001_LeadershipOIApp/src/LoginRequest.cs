@@ -81,12 +81,12 @@ namespace LeadershipOIApp
             if (connectionResult == ConnectionStatusEnum.NO_INTERNET)
             {
                 logger.Log("[LoginRequest] No internet connection found: unable to send the request");
-                model = PelsaraModel.GetErrorModel<T>("-1007", "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
+                model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_NO_INTERNET_CONNECTION, "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
             }
             else if (connectionResult == ConnectionStatusEnum.NO_WIFI)
             {
                 logger.Log("[LoginRequest] No wifi connection found with settings restriction: unable to send the request");
-                model = PelsaraModel.GetErrorModel<T>("-1008", "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
+                model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_NO_WIFI_CONNECTION, "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
             }
             else if (connectionResult == ConnectionStatusEnum.OK && Request != null)
             {
@@ -111,7 +111,7 @@ namespace LeadershipOIApp
                     });
                     if (exception.Status == WebExceptionStatus.NameResolutionFailure)
                     {
-                        model = PelsaraModel.GetErrorModel<T>("-1003", "ErrorServerTitle".ProvideValue(),
+                        model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NAME_RESOLUTION_FAILURE, "ErrorServerTitle".ProvideValue(),
                             "ErrorUnableToFindDNS".ProvideValue() + "\n(" + Request.RequestUri.AbsoluteUri + ")");
                     }
                     else
@@ -126,7 +126,7 @@ namespace LeadershipOIApp
 
                     if (model == null && !authorizationIssue && !conflictIssue)
                     {
-                        model = PelsaraModel.GetErrorModel<T>("-1000", "ErrorServerTitle".ProvideValue(),
+                        model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_JSON_RESPONSE_SERVER, "ErrorServerTitle".ProvideValue(),
                             exception.Message);
                     }
                 }
@@ -136,7 +136,7 @@ namespace LeadershipOIApp
                         {Request.Method, Request.RequestUri.AbsolutePath},
                         {"Exception Details", Newtonsoft.Json.JsonConvert.SerializeObject(LoggingHelpers.GetDetails(exception))}
                     });
-                    model = PelsaraModel.GetErrorModel<T>("-1004", "ErrorServerTitle".ProvideValue(), exception.Message);
+                    model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NAME_FAILED, "ErrorServerTitle".ProvideValue(), exception.Message);
                 }
                 
                 // Authorization may fail silently
@@ -148,7 +148,7 @@ namespace LeadershipOIApp
             else
             {
                 logger.Log("[LoginRequest] No request has been instantiated. this.GetRequest() must be called before");
-                model = PelsaraModel.GetErrorModel<T>("-1002", "ErrorGenericTitle".ProvideValue(), "No request has been instanciated. this.GetRequest() must be called before");
+                model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NOT_INSTANTIATED, "ErrorGenericTitle".ProvideValue(), "No request has been instanciated. this.GetRequest() must be called before");
             }
 
             return model;

@@ -87,7 +87,7 @@ namespace LeadershipOIApp
                 catch (Exception ex)
                 {
                     isSuccess = false;
-                    model = PelsaraModel.GetErrorModel<T>("-1012", "ErrorWritingHttpBodyJsonSerializeTitle".ProvideValue(), "ErrorWritingHttpBodyJsonSerializeMsg".ProvideValue() + "_" + ex.Message);
+                    model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_HTTP_WRITE_JSON_SERIALIZE, "ErrorWritingHttpBodyJsonSerializeTitle".ProvideValue(), "ErrorWritingHttpBodyJsonSerializeMsg".ProvideValue() + "_" + ex.Message);
                 }
 
                 // before writing it can be 0
@@ -124,20 +124,20 @@ namespace LeadershipOIApp
                     {
                         logger.Log("[PELSARARequest] Trying to write http body data but unable to get data stream", "URL", Request.RequestUri.AbsoluteUri);
                         isSuccess = false;
-                        model = PelsaraModel.GetErrorModel<T>("-1009", "ErrorWritingHttpBodyWrongUrlTitle".ProvideValue(), "ErrorWritingHttpBodyWrongUrlMsg".ProvideValue() + " (" + Request.RequestUri.AbsoluteUri + ")");
+                        model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_HTTP_WRITE_BODY_WRONG_URL, "ErrorWritingHttpBodyWrongUrlTitle".ProvideValue(), "ErrorWritingHttpBodyWrongUrlMsg".ProvideValue() + " (" + Request.RequestUri.AbsoluteUri + ")");
                     }
                 }
                 else if (Request == null)
                 {
                     logger.Log("[PELSARARequest] Trying to write http body data but no request has been set", "IsLoggedIn", this.UserService.IsLoggedIn.ToString());
                     isSuccess = false;
-                    model = PelsaraModel.GetErrorModel<T>("-1010", "ErrorWritingHttpBodyNoRequestTitle".ProvideValue(), "ErrorWritingHttpBodyNoRequestMsg".ProvideValue());
+                    model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_HTTP_WRITE_BODY_NO_REQUEST, "ErrorWritingHttpBodyNoRequestTitle".ProvideValue(), "ErrorWritingHttpBodyNoRequestMsg".ProvideValue());
                 }
                 else if (httpBodyStr.Length <= 0)
                 {
                     logger.Log("[PELSARARequest] Trying to write http body data but no data to write");
                     isSuccess = false;
-                    model = PelsaraModel.GetErrorModel<T>("-1011", "ErrorWritingHttpBodyNoDataTitle".ProvideValue(), "ErrorWritingHttpBodyNoDataMsg".ProvideValue() + "_" + httpBodyStr);
+                    model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_HTTP_WRITE_BODY_NO_DATA, "ErrorWritingHttpBodyNoDataTitle".ProvideValue(), "ErrorWritingHttpBodyNoDataMsg".ProvideValue() + "_" + httpBodyStr);
                 }
 
                 return new Tuple<bool, T>(isSuccess, model);
@@ -156,12 +156,12 @@ namespace LeadershipOIApp
             if (connectionResult == ConnectionStatusEnum.NO_INTERNET)
             {
                 logger.Log("[PELSARARequest] No internet connection found: unable to send the request");
-                model = PelsaraModel.GetErrorModel<T>("-1007", "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
+                model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_NO_INTERNET_CONNECTION, "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
             }
             else if (connectionResult == ConnectionStatusEnum.NO_WIFI)
             {
                 logger.Log("[PELSARARequest] No wifi connection found with settings restriction: unable to send the request");
-                model = PelsaraModel.GetErrorModel<T>("-1008", "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
+                model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_NO_WIFI_CONNECTION, "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
             }
             else if (connectionResult == ConnectionStatusEnum.OK && Request != null)
             {
@@ -196,7 +196,7 @@ namespace LeadershipOIApp
 
                     if (wexc.Status == WebExceptionStatus.NameResolutionFailure)
                     {
-                        model = PelsaraModel.GetErrorModel<T>("-1003", "ErrorServerTitle".ProvideValue(), "ErrorUnableToFindDNS".ProvideValue() + "\n" + "(" + Request.RequestUri.AbsoluteUri + ")");
+                        model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NAME_RESOLUTION_FAILURE, "ErrorServerTitle".ProvideValue(), "ErrorUnableToFindDNS".ProvideValue() + "\n" + "(" + Request.RequestUri.AbsoluteUri + ")");
                     }
                     else
                     {
@@ -211,7 +211,7 @@ namespace LeadershipOIApp
 
                     if (model == null && !authorizationIssue && !conflictIssue)
                     {
-                        model = PelsaraModel.GetErrorModel<T>("-1000", "ErrorServerTitle".ProvideValue(), wexc.Message);
+                        model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_JSON_RESPONSE_SERVER, "ErrorServerTitle".ProvideValue(), wexc.Message);
                     }
                 }
                 catch (Exception exc)
@@ -221,7 +221,7 @@ namespace LeadershipOIApp
                             { "Exception Details", JsonConvert.SerializeObject(LoggingHelpers.GetDetails(exc)) }
                         });
 
-                    model = PelsaraModel.GetErrorModel<T>("-1004", "ErrorServerTitle".ProvideValue(), exc.Message);
+                    model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NAME_FAILED, "ErrorServerTitle".ProvideValue(), exc.Message);
                 }
 
                 if (conflictIssue)
@@ -264,7 +264,7 @@ namespace LeadershipOIApp
             else
             {
                 logger.Log("[PELSARARequest] No request has been instantiated", "Note", "this.GetRequest() must be called before");
-                model = PelsaraModel.GetErrorModel<T>("-1002", "ErrorGenericTitle".ProvideValue(), "No request has been instanciated. this.GetRequest() must be called before");
+                model = PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NOT_INSTANTIATED, "ErrorGenericTitle".ProvideValue(), "No request has been instanciated. this.GetRequest() must be called before");
             }
 
             return model;

@@ -25,14 +25,14 @@ namespace LeadershipOIApp
                  */
                 if(Status != null) {
                     if(Status.error_code != null) {
-                        isStatusJsonValid = Status.error_code.Equals("0")||Status.error_code.Equals("-8");
+                        isStatusJsonValid = Status.error_code.Equals(GlobalVariablesRequest.ERROR_CODE_JSON_SUCCESS)||Status.error_code.Equals("-8");
                     }
                 }
                 /**
                   Check if the app has an error instantiated
                  */
                 if (Error != null) {
-                    isStatusErrorModelValid = (Error.ErrorCode == null || Error.ErrorCode.Equals("0"));
+                    isStatusErrorModelValid = (Error.ErrorCode == null || Error.ErrorCode.Equals(GlobalVariablesRequest.ERROR_CODE_JSON_SUCCESS));
                 }
                 return isStatusJsonValid && isStatusErrorModelValid;
             }
@@ -59,7 +59,7 @@ namespace LeadershipOIApp
             if(Error == null) {
                 Error = new ErrorModel();
             }
-            Error.ErrorCode = "0";
+            Error.ErrorCode = GlobalVariablesRequest.ERROR_CODE_JSON_SUCCESS;
             Error.ErrorTitle = "SuccessStatusTitle".ProvideValue();
             Error.ErrorMessage = "SuccessStatusMsg".ProvideValue();
         }
@@ -71,7 +71,7 @@ namespace LeadershipOIApp
                 errorMessage = Error.ErrorMessage;
             }
 
-            if(errorMessage == null && Status != null && Status.error_code != null && !Status.error_code.Equals("0")) {
+            if(errorMessage == null && Status != null && Status.error_code != null && !Status.error_code.Equals(GlobalVariablesRequest.ERROR_CODE_JSON_SUCCESS)) {
                 errorMessage = "ErrorWebservice".ProvideValue() + " (" + Status.error_code + " " + Status.error_message + ")";
             }
             else if (errorMessage == null) {

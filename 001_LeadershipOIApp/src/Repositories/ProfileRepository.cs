@@ -26,7 +26,7 @@ namespace LeadershipOIApp.Repositories
                 if (profile != null)
                 {
                     var statusModel = await profileRequest.StartUpdateRequestAsync(profile);
-                    if (statusModel != null && statusModel.Status != null && statusModel.Status.error_code == "0")
+                    if (statusModel != null && statusModel.Status != null && statusModel.Status.error_code == GlobalVariablesRequest.ERROR_CODE_JSON_SUCCESS)
                     {
                         updated = true;
                     }

@@ -55,11 +55,11 @@ namespace LeadershipOIApp.WebServices.Requests
             var connection = await NetworkAvailabilityHelpers.IsConnected(this.userService);
             if (connection == ConnectionStatusEnum.NO_WIFI)
             {
-                return PelsaraModel.GetErrorModel<T>("-1008", "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
+                return PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_NO_WIFI_CONNECTION, "ErrorNoWifiTitle".ProvideValue(), "ErrorNoWifiMsg".ProvideValue());
             }
             else if (connection != ConnectionStatusEnum.OK)
             {
-                return PelsaraModel.GetErrorModel<T>("-1007", "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
+                return PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_NO_INTERNET_CONNECTION, "ErrorNoInternetTitle".ProvideValue(), "ErrorNoInternetMsg".ProvideValue());
             }
 
             try
@@ -81,14 +81,14 @@ namespace LeadershipOIApp.WebServices.Requests
                         { "StatusCode", ((int)response.StatusCode).ToString() }
                     });
 
-                    return PelsaraModel.GetErrorModel<T>("-1000", "ErrorServerTitle".ProvideValue(), $"{(int)response.StatusCode} {response.ReasonPhrase}");
+                    return PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_JSON_RESPONSE_SERVER, "ErrorServerTitle".ProvideValue(), $"{(int)response.StatusCode} {response.ReasonPhrase}");
                 }
             }
             catch (Exception e)
             {
                 this.logger.Log($"[{this.GetType().Name}] Failed Request", e);
 
-                return PelsaraModel.GetErrorModel<T>("-1004", "ErrorServerTitle".ProvideValue(), e.Message);
+                return PelsaraModel.GetErrorModel<T>(GlobalVariablesRequest.ERROR_CODE_REQUEST_NAME_FAILED, "ErrorServerTitle".ProvideValue(), e.Message);
             }
         }
     }
