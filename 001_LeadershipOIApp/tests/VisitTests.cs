@@ -16,7 +16,7 @@ using Xunit;
 namespace LeadershipOIApp.Tests
 {
     /// <summary>
-    /// The visits list, the visit form and its areas of interest (jobs 6-9), and the visit rules they rest on.
+    /// The visits list, the visit form and its areas of interest, and the visit rules they rest on.
     /// </summary>
     public class VisitTests
     {

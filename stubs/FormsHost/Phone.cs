@@ -41,7 +41,7 @@ namespace FormsHost
     public static partial class Phone
     {
         public static readonly Rectangle ScreenBounds = new Rectangle(0, 0, 360, 640);
-        private static readonly Rectangle FlyoutBounds = new Rectangle(0, 0, 300, 640);
+        private static readonly Rectangle FlyoutBounds = new Rectangle(0, 0, 300, ScreenBounds.Height);
         private static readonly object InitLock = new object();
         private static readonly List<Page> Appeared = new List<Page>();
         private static readonly List<Alert> Shown = new List<Alert>();
