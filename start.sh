@@ -12,4 +12,4 @@ dotnet stubs/PelsaraApi/bin/Debug/net10.0/PelsaraApi.dll --urls "$PELSARA_API_UR
 api=$!
 trap 'kill $api 2>/dev/null' EXIT
 for _ in $(seq 50); do curl -s -o /dev/null "$PELSARA_API_URL/api/Settings/AppMinVersion/Linux" && break; sleep 0.2; done
-dotnet 001_LeadershipOIApp/Linux/bin/Debug/net10.0/LeadershipOIApp.Linux.dll "$@"
+dotnet LeadershipOIApp/Linux/bin/Debug/net10.0/LeadershipOIApp.Linux.dll "$@"
